@@ -1,0 +1,8 @@
+namespace EInvoiceLXConsoleApp.Models
+{
+    using System.Data.Entity;
+    
+    public partial class EInvoiceEntities : DbContext
+    {
+    }
+}

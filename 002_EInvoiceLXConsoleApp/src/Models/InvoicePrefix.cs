@@ -1,0 +1,11 @@
+namespace EInvoiceLXConsoleApp.Models
+{
+    /// <summary>
+    /// A prefix name looked up by id.
+    /// </summary>
+    public class InvoicePrefix
+    {
+        public int InvoicePrefixId { get; set; }
+        public string InvoicePrefixName { get; set; }
+    }
+}
