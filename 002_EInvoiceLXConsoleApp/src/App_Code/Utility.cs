@@ -6,24 +6,27 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Net.Http;
 using Newtonsoft.Json;
-using EInvoiceLXConsoleApp.Models;
+using EInvoice.Models;
 using System.Net;
 using EInvoiceLXConsoleApp.ViewModel;
 using System.Linq;
 using System.Xml.Linq;
 using System.Data;
 using System.Data.SqlClient;
+using Npgsql;
+using SqlConnection = Npgsql.NpgsqlConnection;
+using SqlCommand = Npgsql.NpgsqlCommand;
 using System.Globalization;
 using Org.BouncyCastle.Crypto;
 using System.Net.Mail;
 
-namespace EInvoiceLXConsoleApp.App_Code
+namespace EInvoice.App_Code
 {
     /// <summary>
     /// Static helpers for the job: portal and ERP calls, AES/RSA helpers, mail, and the mapping and
     /// SQL inserts for the local header and line tables.
     /// </summary>
-    public static class Utility
+    public static partial class Utility
     {
         /// <summary>
         /// Returns null on any failure, including a missing key file or an unreadable reply, so
@@ -74,7 +77,7 @@ namespace EInvoiceLXConsoleApp.App_Code
                         System.Net.ServicePointManager.MaxServicePointIdleTime = 0;
 
                         HttpClient httpClient = new HttpClient();
-                        var url = "https://einv1api.gstsandbox.nic.in/eivital/v1.04/auth"; //sandbox
+                        var url = Host("GstPortalSandboxHost", "https://einv1api.gstsandbox.nic.in") + "/eivital/v1.04/auth"; //sandbox
 
                         //Adding Headers..
                         httpClient.DefaultRequestHeaders.Add("client-id", clientid);
@@ -164,7 +167,7 @@ namespace EInvoiceLXConsoleApp.App_Code
                     // empty and the lookup will most likely find nothing.
                     var authToken = context.Authentications.FirstOrDefault(x => x.GSTIN == GSTIn);
 
-                    var httpWebRequest2 = (HttpWebRequest)WebRequest.Create("https://einv1api.gstsandbox.nic.in/eiewb/v1.03/ewaybill");
+                    var httpWebRequest2 = (HttpWebRequest)WebRequest.Create(Host("GstPortalSandboxHost", "https://einv1api.gstsandbox.nic.in") + "/eiewb/v1.03/ewaybill");
                     httpWebRequest2.Method = "POST";
                     httpWebRequest2.KeepAlive = true;
                     httpWebRequest2.AllowAutoRedirect = false;
@@ -203,7 +206,7 @@ namespace EInvoiceLXConsoleApp.App_Code
                         // drops the closing quote; for "Irn":"ABC","x" this yields ABC.
                         var irnNo = request.Split(new string[] { "\"Irn\":\"" }, StringSplitOptions.None)[1];
                         var irnn = irnNo.Substring(0, irnNo.IndexOf(",")-1);
-                        var httpWebRequest3 = (HttpWebRequest)WebRequest.Create("https://api.einvoice1.gst.gov.in/eiewb/v1.03/ewaybill/irn/" + irnn);
+                        var httpWebRequest3 = (HttpWebRequest)WebRequest.Create(Host("GstPortalLookupHost", "https://api.einvoice1.gst.gov.in") + "/eiewb/v1.03/ewaybill/irn/" + irnn);
                         httpWebRequest3.Method = "GET";
                         httpWebRequest3.KeepAlive = true;
                         httpWebRequest3.AllowAutoRedirect = false;
@@ -243,7 +246,7 @@ namespace EInvoiceLXConsoleApp.App_Code
                     }
                     // DecryptBySymmetricKey returns base64 of the plaintext, so it is decoded
                     // again below to get the UTF-8 JSON.
-                    var data = response.Data != null ? DecryptBySymmetricKey(response.Data, Convert.FromBase64String(authToken?.SEK)) : null;
+                    var data = response.Data != null ? DecryptBySymmetricKey(response.Data.ToString(), Convert.FromBase64String(authToken?.SEK)) : null;
 
                     if (!String.IsNullOrEmpty(data))
                     {
@@ -290,7 +293,7 @@ namespace EInvoiceLXConsoleApp.App_Code
 
                     var authToken = context.Authentications.FirstOrDefault(x => x.GSTIN == GSTIn);
 
-                    var httpWebRequest2 = (HttpWebRequest)WebRequest.Create("https://einv1api.gstsandbox.nic.in/eicore/v1.03/Invoice");
+                    var httpWebRequest2 = (HttpWebRequest)WebRequest.Create(Host("GstPortalSandboxHost", "https://einv1api.gstsandbox.nic.in") + "/eicore/v1.03/Invoice");
                     httpWebRequest2.Method = "POST";
                     httpWebRequest2.KeepAlive = true;
                     httpWebRequest2.AllowAutoRedirect = false;
@@ -324,7 +327,7 @@ namespace EInvoiceLXConsoleApp.App_Code
                         // if that tail changes, the IRN is cut wrongly.
                         var irnNo = content.Split(new string[] { "\"Irn\":\"" }, StringSplitOptions.None)[1];
                         var irnn = irnNo.Substring(0, irnNo.Length - 5);
-                        var httpWebRequest3 = (HttpWebRequest)WebRequest.Create("https://api.einvoice1.gst.gov.in/eicore/v1.03/Invoice/irn/" + irnn);
+                        var httpWebRequest3 = (HttpWebRequest)WebRequest.Create(Host("GstPortalLookupHost", "https://api.einvoice1.gst.gov.in") + "/eicore/v1.03/Invoice/irn/" + irnn);
                         httpWebRequest3.Method = "GET";
                         httpWebRequest3.KeepAlive = true;
                         httpWebRequest3.AllowAutoRedirect = false;
@@ -358,7 +361,7 @@ namespace EInvoiceLXConsoleApp.App_Code
                             calverplc.SaveChanges();
                         }
                     }
-                    var data = response.Data != null ? DecryptBySymmetricKey(response.Data, Convert.FromBase64String(authToken?.SEK)) : null;
+                    var data = response.Data != null ? DecryptBySymmetricKey(response.Data.ToString(), Convert.FromBase64String(authToken?.SEK)) : null;
 
                     if (!String.IsNullOrEmpty(data))
                     {
@@ -394,7 +397,7 @@ namespace EInvoiceLXConsoleApp.App_Code
                     password = parameterConfigs.FirstOrDefault(x => x.ParameterID == "MinglePassword")?.ParameterValue;
 
                     HttpClient httpClient = new HttpClient();
-                    var url = "https://mingle-sso.eu1.inforcloudsuite.com:443/TENANT_ID/as/token.oauth2?grant_type=password"
+                    var url = Host("MingleSsoHost", "https://mingle-sso.eu1.inforcloudsuite.com:443") + "/TENANT_ID/as/token.oauth2?grant_type=password"
                         + "&username=" + username + "&password=" + password
                         + "&client_id=" + clientid + "&client_secret=" + clientsecret;
 
@@ -424,7 +427,7 @@ namespace EInvoiceLXConsoleApp.App_Code
             System.Net.ServicePointManager.DnsRefreshTimeout = 0;
             System.Net.ServicePointManager.MaxServicePointIdleTime = 0;
 
-            var httpWebRequest = (HttpWebRequest)WebRequest.Create("https://mingle-ionapi.eu1.inforcloudsuite.com/TENANT_ID/LN/c4ws/services/EinvoiceAPI");
+            var httpWebRequest = (HttpWebRequest)WebRequest.Create(Host("MingleIonApiHost", "https://mingle-ionapi.eu1.inforcloudsuite.com") + "/TENANT_ID/LN/c4ws/services/EinvoiceAPI");
             httpWebRequest.Method = "POST";
             httpWebRequest.KeepAlive = true;
             httpWebRequest.AllowAutoRedirect = false;
@@ -491,7 +494,7 @@ namespace EInvoiceLXConsoleApp.App_Code
                     System.Net.ServicePointManager.DnsRefreshTimeout = 0;
                     System.Net.ServicePointManager.MaxServicePointIdleTime = 0;
                     //Update the IRN no in mingle
-                    var httpWebRequestIRN = (HttpWebRequest)WebRequest.Create("https://mingle-ionapi.eu1.inforcloudsuite.com/TENANT_ID/LN/c4ws/services/EinvoiceAPI");
+                    var httpWebRequestIRN = (HttpWebRequest)WebRequest.Create(Host("MingleIonApiHost", "https://mingle-ionapi.eu1.inforcloudsuite.com") + "/TENANT_ID/LN/c4ws/services/EinvoiceAPI");
                     httpWebRequestIRN.Method = "POST";
                     httpWebRequestIRN.KeepAlive = true;
                     httpWebRequestIRN.AllowAutoRedirect = false;
@@ -547,7 +550,7 @@ namespace EInvoiceLXConsoleApp.App_Code
                     System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.SystemDefault;
                     System.Net.ServicePointManager.DnsRefreshTimeout = 0;
                     System.Net.ServicePointManager.MaxServicePointIdleTime = 0;
-                    var httpWebRequestErr = (HttpWebRequest)WebRequest.Create("https://mingle-ionapi.eu1.inforcloudsuite.com/TENANT_ID/LN/c4ws/services/EinvoiceAPI");
+                    var httpWebRequestErr = (HttpWebRequest)WebRequest.Create(Host("MingleIonApiHost", "https://mingle-ionapi.eu1.inforcloudsuite.com") + "/TENANT_ID/LN/c4ws/services/EinvoiceAPI");
                     httpWebRequestErr.Method = "POST";
                     httpWebRequestErr.KeepAlive = true;
                     httpWebRequestErr.AllowAutoRedirect = false;
@@ -752,6 +755,12 @@ namespace EInvoiceLXConsoleApp.App_Code
                 throw ex;
             }
         }
+        /// <summary>
+        /// Scheme, host and port of an outside server, from the appSettings key; the code keeps the
+        /// paths.
+        /// </summary>
+        public static string Host(string key, string defaultHost) => System.Configuration.ConfigurationManager.AppSettings[key] ?? defaultHost;
+
         public static string TrimValue(string text)
         {
             return !string.IsNullOrEmpty(text) ? text.Trim() : null;
@@ -763,7 +772,7 @@ namespace EInvoiceLXConsoleApp.App_Code
         /// failures are swallowed inside and still return true. CC, BCC and attachment paths are
         /// comma-separated lists.
         /// </summary>
-        public static bool SendMail(string EmailTo, string CC, string BCC, string Subject, string Body, string DisplayName, string Attachments, bool IsBodyHtml)
+        public static bool SendMail(string EmailTo, string CC, string BCC, string Subject, string Body, string DisplayName, string Attachments = null, bool IsBodyHtml = false)
         {
             bool sent = true;
             try
@@ -1086,6 +1095,12 @@ namespace EInvoiceLXConsoleApp.App_Code
                 }
             }
         }
+        /// <summary>
+        /// Passes the given SQL's typed parameters on to Npgsql, each SqlDbType as its DbType.
+        /// </summary>
+        public static NpgsqlParameter Add(this NpgsqlParameterCollection parameters, string parameterName, SqlDbType sqlDbType) =>
+            parameters.Add(new NpgsqlParameter(parameterName, new SqlParameter { SqlDbType = sqlDbType }.DbType));
+
         public static void InsertLine(Cisli952 row, string connectionString)
         {
             using (var conn = new SqlConnection(connectionString))

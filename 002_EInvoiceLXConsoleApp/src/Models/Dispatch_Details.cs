@@ -1,4 +1,4 @@
-namespace EInvoiceLXConsoleApp.Models
+namespace EInvoice.Models
 {
     /// <summary>
     /// Address and tax details of the entity goods are dispatched from.

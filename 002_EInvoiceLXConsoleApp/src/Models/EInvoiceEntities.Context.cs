@@ -1,4 +1,4 @@
-namespace EInvoiceLXConsoleApp.Models
+namespace EInvoice.Models
 {
     using System.Data.Entity;
     

@@ -1,9 +1,9 @@
-namespace EInvoiceLXConsoleApp.Models
+namespace EInvoice.Models
 {
     using System.Data.Entity;
     using System.Data.Entity.Infrastructure;
     
-    public class EInvoiceEntities : DbContext
+    public partial class EInvoiceEntities : DbContext
     {
         /// <summary>
         /// Reads the connection string named EInvoiceEntities from the application config file;

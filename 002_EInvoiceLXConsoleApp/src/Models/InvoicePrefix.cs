@@ -1,4 +1,4 @@
-namespace EInvoiceLXConsoleApp.Models
+namespace EInvoice.Models
 {
     /// <summary>
     /// A prefix name looked up by id.

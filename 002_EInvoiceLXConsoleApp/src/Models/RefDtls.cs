@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace EInvoiceLXConsoleApp.Models
+namespace EInvoice.Models
 {
     /// <summary>
     /// Reference block of the JSON invoice payload; list members stay null unless set.

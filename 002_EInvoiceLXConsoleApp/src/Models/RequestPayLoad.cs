@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace EInvoiceLXConsoleApp.Models
+namespace EInvoice.Models
 {
     public class RequestPayload
     {

@@ -1,4 +1,4 @@
-namespace EInvoiceLXConsoleApp.Models
+namespace EInvoice.Models
 {
     /// <summary>
     /// Customer codes by group; IsDeleted marks rows removed without deleting them.

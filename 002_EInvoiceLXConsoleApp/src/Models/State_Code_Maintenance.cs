@@ -1,4 +1,4 @@
-namespace EInvoiceLXConsoleApp.Models
+namespace EInvoice.Models
 {
     /// <summary>
     /// Lookup from state code to state name.

@@ -2,7 +2,7 @@ using System.ComponentModel.DataAnnotations;
 using Newtonsoft.Json;
 using System.ComponentModel.DataAnnotations.Schema;
 
-namespace EInvoiceLXConsoleApp.Models
+namespace EInvoice.Models
 {
     /// <summary>
     /// Values start at 1, so default zero matches neither Y nor N.

@@ -1,0 +1,7 @@
+namespace EInvoice.Models
+{
+    public class webpages_Membership
+    {
+        public int UserId { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace EInvoice.Models
+{
+    public class webpages_UsersInRoles
+    {
+        public int UserId { get; set; }
+        public int RoleId { get; set; }
+    }
+}
