@@ -20,6 +20,7 @@ using System.Drawing;
 using ZXing;
 using ZXing.QrCode;
 using ZXing.PDF417;
+using AuthResponse = EInvoice.ViewModels.AuthResponse;
 
 namespace EInvoice.Repository
 {

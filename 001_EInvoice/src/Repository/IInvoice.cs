@@ -1,0 +1,10 @@
+namespace EInvoice.Repository
+{
+    /// <summary>
+    /// The invoice data layer's contract; its callers use the repository directly.
+    /// </summary>
+    interface IInvoice
+    {
+    }
+
+}
