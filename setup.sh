@@ -25,6 +25,7 @@ pkill -f "stubs/(gst-portal|mingle|asn-portal)/" || true
 pkill -f "aiosmtpd -n -l 127.0.0.1:2525" || true
 nohup /usr/bin/python3 stubs/gst-portal/portal.py 8081 >/tmp/einvoice/portal.log 2>&1 &
 nohup /usr/bin/python3 stubs/mingle/mingle.py /tmp/einvoice/mingle-records.xml 8082 >/tmp/einvoice/mingle.log 2>&1 &
+nohup /usr/bin/python3 stubs/asn-portal/asn.py 8083 >/tmp/einvoice/asn.log 2>&1 &
 nohup /usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:2525 >/tmp/einvoice/mail.log 2>&1 &
 
 dotnet build EInvoice.sln -v q -nologo

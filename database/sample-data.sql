@@ -29,3 +29,14 @@ INSERT INTO "UOMs" ("UnitCode", "UnitDesc") VALUES ('NOS', 'Numbers'), ('KGS', '
 
 INSERT INTO "Port_Code" ("State_Code", "State_Name", "Port_Code1", "Port_Name", "ERPPortCode") VALUES
     ('27', 'Maharashtra', 'INNSA1', 'Nhava Sheva', 'NSA');
+
+-- The web part's master data: companies, an administrator (role 1) of company 100, customer groups.
+INSERT INTO "CompanyMasters" ("Company", "Description", "CreatedDate") VALUES
+    (100, 'Supplier Engineering Ltd', now()), (200, 'Supplier Exports Ltd', now());
+INSERT INTO "Users" ("UserCode", "Email") VALUES ('admin', 'admin@supplier.example');
+INSERT INTO "webpages_Roles" ("RoleName") VALUES ('Admin');
+INSERT INTO "webpages_UsersInRoles" ("UserId", "RoleId") VALUES (1, 1);
+INSERT INTO "UserCompanies" ("UserId", "Company") VALUES (1, 100);
+INSERT INTO "InvoicePrefixes" ("InvoicePrefixName") VALUES ('BTB'), ('WLX');
+INSERT INTO "SellanexCustomerMasters" ("CustGroup", "CustomerCode", "CustomerName") VALUES
+    ('Sellanex', 'C0001', 'Buyer Traders Pvt Ltd'), ('FIAT', 'C0002', 'Fiat India Automobiles');

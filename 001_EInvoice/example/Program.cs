@@ -1,0 +1,51 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Web;
+using System.Web.SessionState;
+using EInvoice.App_Code;
+using EInvoice.Models;
+using EInvoice.Repository;
+using EInvoice.ViewModels;
+
+namespace EInvoice.Example
+{
+    /// <summary>
+    /// Does the web host's part, then lists the invoices with an IRN, with the list's totals, and
+    /// prints the first of them into InvoicePrint.html.
+    /// </summary>
+    public static class Program
+    {
+        static void Main(string[] args)
+        {
+            SignIn("admin", "100");
+            var repository = new InvoiceRepository();
+            var invoices = repository.GetInvoiceIRNGenerated(new InvoiceVM { PageNumber = 1, PageSize = 10, IsPagingRequired = true }).ToList();
+            Console.WriteLine("Invoices with an IRN: {0} in {1} page(s)", invoices.FirstOrDefault()?.TotalRecords ?? 0, invoices.FirstOrDefault()?.TotalPageCount ?? 0);
+            foreach (var invoice in invoices)
+                Console.WriteLine("{0}  {1}  {2}  {3}  {4:0.00}", invoice.t_dcno, invoice.t_dcdt_formated, invoice.t_byna, invoice.t_irnn, invoice.t_tavl);
+            var first = invoices.FirstOrDefault();
+            if (first != null)
+                Console.WriteLine(repository.GenerateHTML(first.t_dcno, first.t_dcdt.Value, first.t_comp.Value, File.ReadAllText("InvoicePrint.html"), 1));
+        }
+
+        /// <summary>
+        /// The host's part: a request context with a session that holds the signed-in user's values,
+        /// as the web part keeps them after sign-in.
+        /// </summary>
+        public static void SignIn(string userCode, string companyCode)
+        {
+            AppDomain.CurrentDomain.SetData(".appPath", AppDomain.CurrentDomain.BaseDirectory);
+            AppDomain.CurrentDomain.SetData(".appVPath", "/");
+            var context = new HttpContext(new HttpRequest("", "http://127.0.0.1/", ""), new HttpResponse(TextWriter.Null));
+            SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer(Guid.NewGuid().ToString("N"),
+                new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
+            HttpContext.Current = context;
+            using (var entities = new EInvoiceEntities())
+                Utility.EmailId = entities.Users.First(x => x.UserCode == userCode).Email;
+            Utility.ModuleId = ModuleEnum.Lx;
+            Utility.CompanyCode = companyCode;
+            Utility.UserCode = userCode;
+        }
+    }
+}
