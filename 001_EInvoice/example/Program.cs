@@ -1,6 +1,8 @@
 using System;
+using System.Configuration;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Web;
 using System.Web.SessionState;
 using EInvoice.App_Code;
@@ -35,12 +37,15 @@ namespace EInvoice.Example
         /// </summary>
         public static void SignIn(string userCode, string companyCode)
         {
-            AppDomain.CurrentDomain.SetData(".appPath", AppDomain.CurrentDomain.BaseDirectory);
-            AppDomain.CurrentDomain.SetData(".appVPath", "/");
+            // Outside a web host System.Web would take over the configuration and look for a hosted
+            // application's; the program keeps its own.
+            var configSystem = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
+            var programConfiguration = ConfigurationManager.ConnectionStrings != null ? configSystem.GetValue(null) : null;
             var context = new HttpContext(new HttpRequest("", "http://127.0.0.1/", ""), new HttpResponse(TextWriter.Null));
             SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer(Guid.NewGuid().ToString("N"),
                 new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
             HttpContext.Current = context;
+            configSystem.SetValue(null, programConfiguration);
             using (var entities = new EInvoiceEntities())
                 Utility.EmailId = entities.Users.First(x => x.UserCode == userCode).Email;
             Utility.ModuleId = ModuleEnum.Lx;
