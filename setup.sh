@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Installs what the build and the runs need (Debian packages), starts PostgreSQL with the project's
-# database, the stand-ins of stubs/ and the mail server, and builds. Run as root.
+# database, the stand-ins of stubs/ and the mail server, builds, and starts the web part. Run as root.
 set -euo pipefail
 cd "$(dirname "$0")"
 apt-get update -qq
@@ -29,3 +29,4 @@ nohup /usr/bin/python3 stubs/asn-portal/asn.py 8083 >/tmp/einvoice/asn.log 2>&1 
 nohup /usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:2525 >/tmp/einvoice/mail.log 2>&1 &
 
 dotnet build EInvoice.sln -v q -nologo
+bash 001_EInvoice/start.sh

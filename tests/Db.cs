@@ -17,7 +17,7 @@ namespace EInvoice.Tests
     {
         public const string MingleRecords = "/tmp/einvoice/mingle-records.xml";
         public const string MailLog = "/tmp/einvoice/mail.log";
-        static readonly string Root = FindRoot(AppDomain.CurrentDomain.BaseDirectory);
+        public static readonly string Root = FindRoot(AppDomain.CurrentDomain.BaseDirectory);
 
         static string FindRoot(string dir) =>
             File.Exists(Path.Combine(dir, "database", "schema.sql")) ? dir : FindRoot(Path.GetDirectoryName(dir.TrimEnd('/')));

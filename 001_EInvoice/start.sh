@@ -1,0 +1,10 @@
+#!/usr/bin/env bash
+# Starts the web part (built by setup.sh) on http://127.0.0.1:8080: fastcgi-mono-server4 hosting
+# 001_EInvoice/src, behind nginx.
+set -euo pipefail
+cd "$(dirname "$0")"
+mkdir -p /tmp/einvoice
+pkill -f "fastcgi-mono-server4.exe /applications=/:" || true
+[ -f /tmp/einvoice/nginx.pid ] && nginx -c "$PWD/nginx.conf" -s stop 2>/dev/null || true
+nohup fastcgi-mono-server4 /applications=/:"$PWD/src" /socket=tcp:127.0.0.1:9000 >/tmp/einvoice/web.log 2>&1 &
+nginx -c "$PWD/nginx.conf"
