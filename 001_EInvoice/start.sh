@@ -5,6 +5,6 @@ set -euo pipefail
 cd "$(dirname "$0")"
 mkdir -p /tmp/einvoice
 pkill -f "fastcgi-mono-server4.exe /applications=/:" || true
-[ -f /tmp/einvoice/nginx.pid ] && nginx -c "$PWD/nginx.conf" -s stop 2>/dev/null || true
+[ -f /tmp/einvoice/nginx.pid ] && nginx -c "$PWD/nginx.conf" -s stop 2>/dev/null && sleep 1 || true
 nohup fastcgi-mono-server4 /applications=/:"$PWD/src" /socket=tcp:127.0.0.1:9000 >/tmp/einvoice/web.log 2>&1 &
 nginx -c "$PWD/nginx.conf"

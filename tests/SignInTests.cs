@@ -40,20 +40,28 @@ namespace EInvoice.Tests
         /// <summary>The user name in the forms cookie the response sets, or null without one.</summary>
         static string SignedInUser(HttpWebResponse response)
         {
-            // Outside a web host System.Web reads no application configuration: it is given the web
-            // part's machine key from this program's own.
+            // System.Web, outside a web host, is given the web part's machine key from this program's
+            // configuration.
+            Example.Program.UseProgramConfiguration();
+            var key = (MachineKeySection)ConfigurationManager.GetSection("system.web/machineKey");
             HttpContext.Current = null;
             AppDomain.CurrentDomain.SetData(".appVPath", "/");
             AppDomain.CurrentDomain.SetData(".appPath", AppDomain.CurrentDomain.BaseDirectory);
-            var key = (MachineKeySection)ConfigurationManager.GetSection("system.web/machineKey");
-            var webKey = (MachineKeySection)WebConfigurationManager.GetWebApplicationSection("system.web/machineKey");
-            webKey.ValidationKey = key.ValidationKey;
-            webKey.DecryptionKey = key.DecryptionKey;
-            webKey.Decryption = key.Decryption;
-            foreach (var cookie in (response.Headers["Set-Cookie"] ?? "").Split(';', ','))
-                if (cookie.Trim().StartsWith(FormsAuthentication.FormsCookieName + "="))
-                    return FormsAuthentication.Decrypt(cookie.Trim().Substring(FormsAuthentication.FormsCookieName.Length + 1)).Name;
-            return null;
+            try
+            {
+                var webKey = (MachineKeySection)WebConfigurationManager.GetWebApplicationSection("system.web/machineKey");
+                webKey.ValidationKey = key.ValidationKey;
+                webKey.DecryptionKey = key.DecryptionKey;
+                webKey.Decryption = key.Decryption;
+                foreach (var cookie in (response.Headers["Set-Cookie"] ?? "").Split(';', ','))
+                    if (cookie.Trim().StartsWith(FormsAuthentication.FormsCookieName + "="))
+                        return FormsAuthentication.Decrypt(cookie.Trim().Substring(FormsAuthentication.FormsCookieName.Length + 1)).Name;
+                return null;
+            }
+            finally
+            {
+                Example.Program.UseProgramConfiguration();
+            }
         }
 
         [Fact]

@@ -37,20 +37,24 @@ namespace EInvoice.Example
         /// </summary>
         public static void SignIn(string userCode, string companyCode)
         {
-            // Outside a web host System.Web would take over the configuration and look for a hosted
-            // application's; the program keeps its own.
-            var configSystem = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
-            var programConfiguration = ConfigurationManager.ConnectionStrings != null ? configSystem.GetValue(null) : null;
             var context = new HttpContext(new HttpRequest("", "http://127.0.0.1/", ""), new HttpResponse(TextWriter.Null));
             SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer(Guid.NewGuid().ToString("N"),
                 new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
             HttpContext.Current = context;
-            configSystem.SetValue(null, programConfiguration);
+            UseProgramConfiguration();
             using (var entities = new EInvoiceEntities())
                 Utility.EmailId = entities.Users.First(x => x.UserCode == userCode).Email;
             Utility.ModuleId = ModuleEnum.Lx;
             Utility.CompanyCode = companyCode;
             Utility.UserCode = userCode;
         }
+
+        /// <summary>
+        /// Outside a web host System.Web takes over the configuration and looks for a hosted
+        /// application's; this gives the program its own configuration back.
+        /// </summary>
+        public static void UseProgramConfiguration() =>
+            typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null,
+                Activator.CreateInstance(typeof(ConfigurationManager).Assembly.GetType("System.Configuration.ClientConfigurationSystem"), true));
     }
 }
