@@ -92,14 +92,17 @@ namespace EInvoice.Models
             var invoices = moduleId != (int)ModuleEnum.Lx ? new List<tcisli951110>() : tcisli951110.Where(x =>
                 (companyCode == 0 || x.t_comp == companyCode) && (string.IsNullOrEmpty(t_spco) || x.t_spco == t_spco) &&
                 (invoiceFromDate == null || x.t_dcdt >= invoiceFromDate) && (invoiceToDate == null || x.t_dcdt <= invoiceToDate)).ToList();
+            var columns = typeof(InvoiceGet_Result).GetProperties().Where(x => x.Name != "t_eror")
+                .Select(x => new { Result = x, Header = typeof(tcisli951110).GetProperty(x.Name), Type = Nullable.GetUnderlyingType(x.PropertyType) ?? x.PropertyType })
+                .Where(x => x.Header != null).ToList();
             var rows = invoices.Where(list).Where(x => Matches(searchText, x.t_dcno, x.t_byna, x.t_bgst, x.t_irnn, x.t_ewno)).Select(x =>
             {
                 var row = new InvoiceGet_Result { Other_Charge = (decimal?)x.t_ocdo, t_eror = x.t_eror == null ? (int?)null : x.t_eror == true ? 1 : 0 };
-                foreach (var property in typeof(InvoiceGet_Result).GetProperties())
+                foreach (var column in columns)
                 {
-                    var value = typeof(tcisli951110).GetProperty(property.Name)?.GetValue(x);
-                    if (value != null && property.Name != "t_eror")
-                        property.SetValue(row, Convert.ChangeType(value, Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType));
+                    var value = column.Header.GetValue(x);
+                    if (value != null)
+                        column.Result.SetValue(row, Convert.ChangeType(value, column.Type));
                 }
                 return row;
             });
