@@ -23,9 +23,9 @@ namespace EInvoice.Tests
         /// <summary>Gives the stand-in's sample records fresh invoice numbers, so the portal has not seen them.</summary>
         static string[] FreshMingleRecords()
         {
-            string first = Db.NewInvoiceNumber(), second = Db.NewInvoiceNumber();
-            File.WriteAllText(Db.MingleRecords, File.ReadAllText(Db.MingleRecords).Replace("BTB26270001", first).Replace("BTB26270002", second));
-            return new[] { first, second };
+            string first = Db.NewInvoiceNumber(), second = Db.NewInvoiceNumber(), third = Db.NewInvoiceNumber();
+            File.WriteAllText(Db.MingleRecords, File.ReadAllText(Db.MingleRecords).Replace("BTB26270001", first).Replace("BTB26270002", second).Replace("BTB26270003", third));
+            return new[] { first, second, third };
         }
 
         static XElement MingleRecord(string invoiceNumber) =>
@@ -48,10 +48,15 @@ namespace EInvoice.Tests
                 // The portal refuses the second (no buyer GSTIN): logged once per attempt, the second attempt included.
                 Assert.Equal(2, context.ErrorDetails.Count(x => x.Invoice_Num == numbers[1] && x.Moduleid == 110));
                 Assert.Empty(context.ErrorDetails.Where(x => x.Invoice_Num == ""));
+                var services = context.tcisli951110.Single(x => x.t_dcno == numbers[2]); // all lines IsServices Y
+                Assert.Null(services.t_ewno);
+                Assert.False(services.t_eror);
             }
             var reported = MingleRecord(numbers[0]);
             Assert.Equal("S", (string)reported.Element("RecordStatus"));
             Assert.Equal(64, ((string)reported.Element("IRN")).Length);
+            Assert.Equal("S", (string)MingleRecord(numbers[2]).Element("RecordStatus"));
+            Assert.Equal(64, ((string)MingleRecord(numbers[2]).Element("IRN")).Length);
             var failed = MingleRecord(numbers[1]);
             Assert.Equal("E", (string)failed.Element("RecordStatus"));
             Assert.Equal("Invalid JSON: BuyerDtls.Gstin required", (string)failed.Element("Remarks"));
@@ -166,7 +171,7 @@ namespace EInvoice.Tests
             Db.Execute("UPDATE \"Authentications\" SET \"TokenExpiry\" = @p0 WHERE \"GSTIN\" IS NULL", DateTime.Now.AddMinutes(9));
             Assert.NotEqual(token, Program.GetSetMingleAuthToken());
             using (var context = new EInvoiceEntities())
-                Assert.Equal(2, context.tcisli951110.Count());
+                Assert.Equal(3, context.tcisli951110.Count());
         }
 
         [Fact]
@@ -246,7 +251,7 @@ namespace EInvoice.Tests
         [Fact]
         public void SuccessesAreReportedWithTheQrInSlicesAndFailuresWithTheNewestErrors()
         {
-            var numbers = StoreFreshInvoices();
+            var numbers = StoreFreshInvoices().Take(2).ToArray();
             var token = Program.GetSetMingleAuthToken();
             Program.GenerateIRN(numbers[0], 110);
             Db.Execute("UPDATE tcisli951110 SET t_eror = true WHERE t_dcno = @p0", numbers[1]);

@@ -165,6 +165,7 @@ namespace EInvoice.Tests
             Assert.StartsWith("data:image/png;base64,", html[3]);
             Assert.Equal(new[] { "0031", "01/12/2026", "IRN31", "<b>Orig.Doc.No. : LR31</b><br />", "Maharashtra", "Karnataka" }, html.Skip(4).Take(6));
             Assert.Contains(">1180.50</td>", html[10]);
+            Assert.Contains(">0.00<br/>90.00<br/>0.00</td>", html[10].Substring(html[10].IndexOf("Total</td>"))); // CGST / SGST / IGST summed
             Assert.Contains(">One Thousand  One Hundred Eighty Rupee And Fifty Paise Only.</td>", html[10]);
             Assert.Equal(1, Invoice("BTB260000031").PrintedCount);
 
@@ -225,8 +226,11 @@ namespace EInvoice.Tests
             Assert.Equal("01.12.2026", fields["Inv_Dt"]);
             Assert.Equal("", fields["CgstVal"]);
 
-            // The first Authentications row holds no token of the ASN portal: 401, then a fresh token.
+            // The job's rows come first: its GSTIN row, then its ERP token, which the ASN portal refuses: 401, then a fresh token.
+            Db.Execute("INSERT INTO \"Authentications\" (\"AuthToken\", \"TokenExpiry\") VALUES ('erp-token', @p0)", DateTime.Now);
+            int mailStart = System.IO.File.ReadAllText(Db.MailLog).Length;
             Assert.Null(repository.GenerateASN(request, "BTB260000061", "01/12/2026", 100));
+            Assert.Contains("ASN request generated successfully for for Invoice: BTB260000061.<br/><br/><b>Response:<b/> {\"Output\":[{", System.IO.File.ReadAllText(Db.MailLog).Substring(mailStart));
             using (var context = new EInvoiceEntities())
             {
                 var stored = context.ASNResponses.Single();
@@ -234,11 +238,14 @@ namespace EInvoice.Tests
                 Assert.StartsWith("ASN", stored.ASNNO);
                 Assert.Equal("PO-61", stored.POREFR);
                 Assert.Equal(1, stored.CreatedById);
-                Assert.NotNull(context.Authentications.Single(x => x.GSTIN == null).AuthToken);
+                Assert.NotEqual("erp-token", context.Authentications.Single(x => x.GSTIN == null).AuthToken);
+                Assert.Equal("29AAACE1234F1Z5", context.Authentications.Single(x => x.GSTIN != null).GSTIN);
             }
 
             var bad = request.Replace("\"PORefr\":\"PO-61\"", "\"PORefr\":null").Replace("\"Qty\":\"100\"", "\"Qty\":\"\"");
+            mailStart = System.IO.File.ReadAllText(Db.MailLog).Length;
             Assert.Equal("PORefr is required, Qty is required", repository.GenerateASN(bad, "BTB260000061", "01/12/2026", 100));
+            Assert.Contains("Generate ASN request failed.<br/>Can you please check failed ASN Response message for Invoice: BTB260000061", System.IO.File.ReadAllText(Db.MailLog).Substring(mailStart));
             using (var context = new EInvoiceEntities())
                 Assert.Equal("PORefr is required, Qty is required", context.ASNResponses.Single(x => x.IsSuccess == false).ERROR);
             var list = new ASNResponseRepository().GetASNResponse(new ASNResponseVM { SearchText = "ASN" }).Single();

@@ -574,7 +574,6 @@ namespace EInvoiceLXConsoleApp
                                 string ewayBillResponse = Utility.GenerateEWayBill(dataSerializeObject, dbSIH.t_dcno, 4);
                                 apiEwayResponse = ewayBillResponse != null ? new JavaScriptSerializer().Deserialize<GenerateEWayBillResponse>(ewayBillResponse) : null;
                             }
-                            else apiEwayResponse = null;
                         }
                         catch(Exception)
                         {

@@ -482,13 +482,13 @@ namespace EInvoice.Repository
                         AssAmt1 = AssAmt1 + (invoiceItem.t_tval ?? 0);
 
                         //CGST
-                        double cgst = ((invoiceItem.t_camt ?? 0));
+                        double cgst = ((invoiceItem.t_cgst ?? 0));
 
                         //SGST
-                        double sgst = ((invoiceItem.t_samt ?? 0));
+                        double sgst = ((invoiceItem.t_sgst ?? 0));
 
                         //IGST
-                        double igst = ((invoiceItem.t_iamt ?? 0));
+                        double igst = ((invoiceItem.t_igst ?? 0));
 
                         //total Value
                         double totValue = ((invoiceItem.t_tval ?? 0));
@@ -1214,16 +1214,16 @@ namespace EInvoice.Repository
                     var httpResponse = (HttpWebResponse)webException.Response;
                     switch ((int)httpResponse.StatusCode)
                     {
-                        // A 401 is treated as an expired cached token. The first stored token is
+                        // A 401 is treated as an expired cached token. The first stored token with no GSTIN is
                         // deleted, so GetSetAuthToken has to fetch and store a new one, and the
                         // request is retried exactly once.
                         case 401:
                             //delete token
                             using (var context = new EInvoice.Models.EInvoiceEntities())
                             {
-                                // First() throws if the Authentications table is already empty at
+                                // First() throws if the Authentications table holds no row without a GSTIN at
                                 // this point.
-                                var auth = context.Authentications.First();
+                                var auth = context.Authentications.First(x => x.GSTIN == null);
                                 context.Authentications.Remove(auth);
                                 context.SaveChanges();
                             }
@@ -1270,7 +1270,7 @@ namespace EInvoice.Repository
                                             string fromMail = Utility.EmailId;
                                             var adminUserId = context.webpages_UsersInRoles.Where(x => x.RoleId == 1).Select(x => x.UserId).ToList();
                                             List<string> toMailId = context.Users.Where(x => adminUserId.Contains(x.UserId)).Select(x => x.Email).ToList();
-                                            string mailBody = string.Format("Dear,<br/><br/>ASN request generated successfully for for Invoice: {0}.<br/><br/><b>Response:<b/> {1}<br/><br/>Thanks & Regards", invoiceNum, response);
+                                            string mailBody = string.Format("Dear,<br/><br/>Generate ASN request failed.<br/>Can you please check failed ASN Response message for Invoice: {0}.<br/><br/><b>Response:<b/> {1}<br/><br/>Thanks & Regards", invoiceNum, new JavaScriptSerializer().Serialize(response));
                                             Utility.SendMail(fromMail, string.Join(",", toMailId), null, "ASN Responses", mailBody, string.Empty, null, true);
                                         }
 
@@ -1298,7 +1298,7 @@ namespace EInvoice.Repository
                                             string fromMail = Utility.EmailId;
                                             var adminUserId = context.webpages_UsersInRoles.Where(x => x.RoleId == 1).Select(x => x.UserId).ToList();
                                             List<string> toMailId = context.Users.Where(x => adminUserId.Contains(x.UserId)).Select(x => x.Email).ToList();
-                                            string mailBody = string.Format("Dear,<br/><br/>ASN request generated successfully for for Invoice: {0}.<br/><br/><b>Response:<b/> {1}<br/><br/>Thanks & Regards", invoiceNum, response);
+                                            string mailBody = string.Format("Dear,<br/><br/>Generate ASN request failed.<br/>Can you please check failed ASN Response message for Invoice: {0}.<br/><br/><b>Response:<b/> {1}<br/><br/>Thanks & Regards", invoiceNum, new JavaScriptSerializer().Serialize(response));
                                             Utility.SendMail(fromMail, string.Join(",", toMailId), null, "ASN Responses", mailBody, string.Empty, null, true);
                                         }
 
@@ -1334,7 +1334,7 @@ namespace EInvoice.Repository
                                 string fromMail = Utility.EmailId;
                                 var adminUserId = context.webpages_UsersInRoles.Where(x => x.RoleId == 1).Select(x => x.UserId).ToList();
                                 List<string> toMailId = context.Users.Where(x => adminUserId.Contains(x.UserId)).Select(x => x.Email).ToList();
-                                string mailBody = string.Format("Dear,<br/><br/>ASN request generated successfully for for Invoice: {0}.<br/><br/><b>Response:<b/> {1}<br/><br/>Thanks & Regards", invoiceNum, response);
+                                string mailBody = string.Format("Dear,<br/><br/>Generate ASN request failed.<br/>Can you please check failed ASN Response message for Invoice: {0}.<br/><br/><b>Response:<b/> {1}<br/><br/>Thanks & Regards", invoiceNum, new JavaScriptSerializer().Serialize(response));
                                 Utility.SendMail(fromMail, string.Join(",", toMailId), null, "ASN Responses", mailBody, string.Empty, null, true);
                             }
 
@@ -1362,7 +1362,7 @@ namespace EInvoice.Repository
                                 string fromMail = Utility.EmailId;
                                 var adminUserId = context.webpages_UsersInRoles.Where(x => x.RoleId == 1).Select(x => x.UserId).ToList();
                                 List<string> toMailId = context.Users.Where(x => adminUserId.Contains(x.UserId)).Select(x => x.Email).ToList();
-                                string mailBody = string.Format("Dear,<br/><br/>ASN request generated successfully for for Invoice: {0}.<br/><br/><b>Response:<b/> {1}<br/><br/>Thanks & Regards", invoiceNum, response);
+                                string mailBody = string.Format("Dear,<br/><br/>Generate ASN request failed.<br/>Can you please check failed ASN Response message for Invoice: {0}.<br/><br/><b>Response:<b/> {1}<br/><br/>Thanks & Regards", invoiceNum, new JavaScriptSerializer().Serialize(response));
                                 Utility.SendMail(fromMail, string.Join(",", toMailId), null, "ASN Responses", mailBody, string.Empty, null, true);
                             }
 
@@ -1405,7 +1405,7 @@ namespace EInvoice.Repository
                     string fromMail = Utility.EmailId;
                     var adminUserId = context.webpages_UsersInRoles.Where(x => x.RoleId == 1).Select(x => x.UserId).ToList();
                     List<string> toMailId = context.Users.Where(x => adminUserId.Contains(x.UserId)).Select(x => x.Email).ToList();
-                    string mailBody = string.Format("Dear,<br/><br/>Generate ASN request failed.<br/>Can you please check failed ASN Response message for Invoice: {0}.<br/><br/><b>Response:<b/> {1}<br/><br/>Thanks & Regards", invoiceNum, response);
+                    string mailBody = string.Format("Dear,<br/><br/>ASN request generated successfully for for Invoice: {0}.<br/><br/><b>Response:<b/> {1}<br/><br/>Thanks & Regards", invoiceNum, new JavaScriptSerializer().Serialize(response));
                     Utility.SendMail(fromMail, string.Join(",", toMailId), null, "ASN Responses", mailBody, string.Empty, null, true);
                 }
             }
@@ -1429,7 +1429,7 @@ namespace EInvoice.Repository
                     string fromMail = Utility.EmailId;
                     var adminUserId = context.webpages_UsersInRoles.Where(x => x.RoleId == 1).Select(x => x.UserId).ToList();
                     List<string> toMailId = context.Users.Where(x => adminUserId.Contains(x.UserId)).Select(x => x.Email).ToList();
-                    string mailBody = string.Format("Dear,<br/><br/>ASN request generated successfully for for Invoice: {0}.<br/><br/><b>Response:<b/> {1}<br/><br/>Thanks & Regards", invoiceNum, response);
+                    string mailBody = string.Format("Dear,<br/><br/>Generate ASN request failed.<br/>Can you please check failed ASN Response message for Invoice: {0}.<br/><br/><b>Response:<b/> {1}<br/><br/>Thanks & Regards", invoiceNum, new JavaScriptSerializer().Serialize(response));
                     Utility.SendMail(fromMail, string.Join(",", toMailId), null, "ASN Responses", mailBody, string.Empty, null, true);
                 }
             }
@@ -1440,8 +1440,8 @@ namespace EInvoice.Repository
         }
 
         /// <summary>
-        /// Returns the cached portal token from the first Authentications row. It calls
-        /// Utility.GetAuthToken only when no row exists and stores the new token with TokenExpiry
+        /// Returns the cached portal token from the first Authentications row with no GSTIN. It calls
+        /// Utility.GetAuthToken only when no such row exists and stores the new token with TokenExpiry
         /// set to the current time. The stored expiry is not read here. Renewal relies on
         /// GenerateASN deleting the row after a 401.
         /// </summary>
@@ -1454,7 +1454,7 @@ namespace EInvoice.Repository
                 // empty when a cached row was found. That keeps the cached token from being stored
                 // again.
                 AuthResponse auth = new AuthResponse();
-                var authentication = context.Authentications.FirstOrDefault();
+                var authentication = context.Authentications.FirstOrDefault(x => x.GSTIN == null);
                 if (authentication != null)
                 {
                     authToken = authentication.AuthToken;

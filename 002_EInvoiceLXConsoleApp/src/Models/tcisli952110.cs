@@ -35,9 +35,6 @@ namespace EInvoice.Models
         public Nullable<double> t_cgst { get; set; }
         public Nullable<double> t_sgst { get; set; }
         public Nullable<double> t_igst { get; set; }
-        public Nullable<double> t_camt { get; set; }
-        public Nullable<double> t_samt { get; set; }
-        public Nullable<double> t_iamt { get; set; }
         public Nullable<double> t_cess { get; set; }
         public Nullable<double> t_cesa { get; set; }
         public Nullable<double> t_cesmt { get; set; }
