@@ -14,9 +14,11 @@ namespace EInvoice.Tests
     {
         public JobTests() { Db.Reset(); }
 
+        /// <summary>Runs the job as the scheduler does: at the given local hour, from a folder other than its own.</summary>
         static void RunJob(int localHour)
         {
             Db.AtLocalHour(localHour);
+            Directory.SetCurrentDirectory(Path.GetTempPath());
             typeof(Program).Assembly.EntryPoint.Invoke(null, new object[] { new string[0] });
         }
 
@@ -196,7 +198,8 @@ namespace EInvoice.Tests
         [Fact]
         public void RegistrationStoresIrnQrAckAndEwayBillMailsThemAndRecoversADuplicate()
         {
-            var number = StoreFreshInvoices()[0];
+            var numbers = StoreFreshInvoices();
+            var number = numbers[0];
             Program.GenerateIRN(number, 110);
 
             tcisli951110 first;
@@ -220,6 +223,13 @@ namespace EInvoice.Tests
                 Assert.Equal(first.t_ewno, again.t_ewno); // 4002: the bill already issued is fetched
                 Assert.Empty(context.ErrorDetails);
             }
+
+            // One that throws on the way (a buyer PIN with a space) is logged, flagged and returned, and so reported.
+            Db.Execute("UPDATE tcisli951110 SET t_bypn = '411 005' WHERE t_dcno = @p0", numbers[2]);
+            Assert.Equal(new[] { numbers[2] }, Program.GenerateIRN(numbers[2], 110));
+            Utility.UpdateFailedMingleIRNData(Program.GetSetMingleAuthToken(), new[] { numbers[2] }.ToList());
+            Assert.Equal("E", (string)MingleRecord(numbers[2]).Element("RecordStatus"));
+            Assert.Equal("Input string was not in a correct format.", (string)MingleRecord(numbers[2]).Element("Remarks"));
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Configuration;
 using System.Linq;
+using System.Reflection;
 using System.Web.Script.Serialization;
 using EInvoice.App_Code;
 using EInvoice.Models;
@@ -36,6 +37,14 @@ namespace EInvoice.Tests
                 set?.Invoke(context.tcisli951110.Single(x => x.t_dcno == number));
                 context.SaveChanges();
             }
+        }
+
+        /// <summary>Changes a setting of the configuration that SignIn gave this test (the next test gets a fresh one).</summary>
+        static void SetAppSetting(string key, string value)
+        {
+            var system = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            var configuration = (Configuration)system.GetType().GetProperty("Configuration", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(system);
+            configuration.AppSettings.Settings[key].Value = value;
         }
 
         static tcisli951110 Invoice(string number)
@@ -250,6 +259,13 @@ namespace EInvoice.Tests
                 Assert.Equal("PORefr is required, Qty is required", context.ASNResponses.Single(x => x.IsSuccess == false).ERROR);
             var list = new ASNResponseRepository().GetASNResponse(new ASNResponseVM { SearchText = "ASN" }).Single();
             Assert.True(list.IsSuccess);
+
+            // The portal out of reach: no HTTP response, yet a failure row and its message.
+            SetAppSetting("ASNPortalUrl", "http://127.0.0.1:1");
+            string unreachable = repository.GenerateASN(request, "BTB260000061", "01/12/2026", 100);
+            Assert.False(string.IsNullOrEmpty(unreachable));
+            using (var context = new EInvoiceEntities())
+                Assert.Equal(unreachable, context.ASNResponses.Where(x => x.IsSuccess == false).OrderByDescending(x => x.CreatedByDate).First().ERROR);
         }
 
         [Fact]

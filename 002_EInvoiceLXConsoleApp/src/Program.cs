@@ -272,9 +272,8 @@ namespace EInvoiceLXConsoleApp
                 List<Models.tcisli951110> SIHList = dataContext.tcisli951110.Where(x => string.IsNullOrEmpty(x.t_irnn) && x.t_eror != true).ToList();
                 foreach (Models.tcisli951110 dbSIH in SIHList)
                 {
-                    // An exception for one invoice is swallowed so the rest of the batch still
-                    // runs; an invoice that throws before SaveChanges keeps t_eror false and is
-                    // picked up again on the next run.
+                    // An exception for one invoice is logged and flags it, so the rest of the
+                    // batch still runs and the invoice is reported as failed.
                     invoices.AddRange(GenerateIRN(dbSIH.t_dcno, 110, parameterConfigurations, suppliers));
                 }
             }
@@ -284,7 +283,7 @@ namespace EInvoiceLXConsoleApp
 
         /// <summary>
         /// Registers one invoice, with its e-way bill in the same pass, and returns its number once
-        /// the outcome is saved (empty when it threw first). Errors are logged under moduleId.
+        /// the outcome is saved. Errors are logged under moduleId.
         /// </summary>
         public static List<string> GenerateIRN(string invoiceNumber, int moduleId, List<ParameterConfiguration> parameterConfigurations = null, List<Supplier> suppliers = null)
         {
@@ -523,7 +522,7 @@ namespace EInvoiceLXConsoleApp
                             TransDocNo = Utility.TrimValue(dbSIH.t_trdc),
                             TransDocDt = dbSIH.t_trdt?.ToString("dd/MM/yyyy").Trim(),
                             VehNo = Utility.TrimValue(dbSIH.t_vhno),
-                            VehType = Utility.TrimValue(dbSIH.t_vhty.ToString()),
+                            VehType = dbSIH.t_vhty == 0 ? "R" : "O",
                             TransMode = Utility.TrimValue(dbSIH.t_trmd.ToString())
                         };
                     }
@@ -553,12 +552,12 @@ namespace EInvoiceLXConsoleApp
                                     TrnDocNo = dbSIH.t_trdc.Trim(),
                                     Distance = !string.IsNullOrEmpty(dbSIH.t_dist) ? Convert.ToInt32(dbSIH.t_dist.Trim()) : 0,
                                     VehNo = dbSIH.t_vhno,
-                                    VehType = dbSIH.t_vhty.ToString(),
+                                    VehType = dbSIH.t_vhty == 0 ? "R" : "O",
                                 };
                                 // For export supply types the ship-to fields are sent as the
                                 // export shipping block; Convert.ToInt32 on t_shpn throws here
-                                // if the pin is blank or not numeric, and that failure is
-                                // swallowed by the catch below.
+                                // if the pin is blank or not numeric, and the catch below
+                                // then drops the response, so the invoice is flagged.
                                 if (dbSIH.t_spco == "EXPWP" || dbSIH.t_spco == "EXPWOP")
                                 {
                                     jsonEwayData.ExpShipDtls = new ExpShipDtls
@@ -577,6 +576,7 @@ namespace EInvoiceLXConsoleApp
                         }
                         catch(Exception)
                         {
+                            apiEwayResponse = null;
                         }
                         // The IRN fields are written even when the permit call failed, so a
                         // registered invoice is never sent for registration a second time.
@@ -622,8 +622,25 @@ namespace EInvoiceLXConsoleApp
                     }
                    Console.WriteLine("Invoice Number: " + dbSIH.t_dcno);
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    // The failure is logged under moduleId in the portal's error form, which the
+                    // failure report reads, and the invoice is flagged and returned, so it is
+                    // reported as failed instead of being sent again unseen. A second context is
+                    // used, so the save does not depend on the changes this one could not save.
+                    using (var calverplc = new EInvoiceEntities())
+                    {
+                        calverplc.ErrorDetails.Add(new ErrorDetail
+                        {
+                            Invoice_Num = invoiceNumber,
+                            Moduleid = moduleId,
+                            ErrorDetails = JsonConvert.SerializeObject(new InvoiceResponsePayLoad { ErrorDetails = new List<ErrorDetails> { new ErrorDetails { ErrorMessage = ex.Message } } }),
+                            ErrorDate = DateTime.Now,
+                        });
+                        calverplc.tcisli951110.First(x => x.t_dcno == invoiceNumber).t_eror = true;
+                        calverplc.SaveChanges();
+                    }
+                    invoices.Add(invoiceNumber);
                 }
 
             }

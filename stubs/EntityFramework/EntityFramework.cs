@@ -64,59 +64,8 @@ namespace System.Data.Entity
         IQueryable<TEntity> Query => set;
         public Type ElementType => Query.ElementType;
         public Expression Expression => Query.Expression;
-        public IQueryProvider Provider => new QueryProvider(Query.Provider);
+        public IQueryProvider Provider => Query.Provider;
         public IEnumerator<TEntity> GetEnumerator() => Query.GetEnumerator();
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-    }
-
-    /// <summary>
-    /// Hands queries on to EF Core, first giving them the forms EF6 translates and EF Core does not:
-    /// an ordering by an anonymous type becomes an ordering by each of its members in turn.
-    /// </summary>
-    class QueryProvider : ExpressionVisitor, IQueryProvider
-    {
-        readonly IQueryProvider inner;
-        public QueryProvider(IQueryProvider inner) { this.inner = inner; }
-
-        public IQueryable<T> CreateQuery<T>(Expression expression) => new Query<T>(this, expression);
-        public IQueryable CreateQuery(Expression expression) =>
-            (IQueryable)Activator.CreateInstance(typeof(Query<>).MakeGenericType(expression.Type.GetGenericArguments()[0]), this, expression);
-        public T Execute<T>(Expression expression) => inner.Execute<T>(Visit(expression));
-        public object Execute(Expression expression) => inner.Execute(Visit(expression));
-        internal IEnumerator<T> Enumerate<T>(Expression expression) => inner.CreateQuery<T>(Visit(expression)).GetEnumerator();
-
-        protected override Expression VisitMethodCall(MethodCallExpression node)
-        {
-            var source = Visit(node.Arguments.FirstOrDefault());
-            var ordering = node.Method.DeclaringType == typeof(Queryable) && (node.Method.Name.StartsWith("OrderBy") || node.Method.Name.StartsWith("ThenBy"));
-            if (!ordering || !(((node.Arguments[1] as UnaryExpression)?.Operand as LambdaExpression)?.Body is NewExpression members))
-                return node.Arguments.Count == 0 ? base.VisitMethodCall(node) : node.Update(Visit(node.Object), new[] { source }.Concat(node.Arguments.Skip(1).Select(Visit)));
-            var lambda = (LambdaExpression)((UnaryExpression)node.Arguments[1]).Operand;
-            var descending = node.Method.Name.EndsWith("Descending");
-            var first = node.Method.Name.StartsWith("OrderBy");
-            foreach (var member in members.Arguments)
-            {
-                var name = (first ? "OrderBy" : "ThenBy") + (descending ? "Descending" : "");
-                source = Expression.Call(typeof(Queryable), name, new[] { lambda.Parameters[0].Type, member.Type }, source, Expression.Quote(Expression.Lambda(member, lambda.Parameters)));
-                first = false;
-            }
-            return source;
-        }
-    }
-
-    class Query<T> : IOrderedQueryable<T>
-    {
-        readonly QueryProvider provider;
-        public Query(QueryProvider provider, Expression expression)
-        {
-            this.provider = provider;
-            Expression = expression;
-        }
-
-        public Type ElementType => typeof(T);
-        public Expression Expression { get; }
-        public IQueryProvider Provider => provider;
-        public IEnumerator<T> GetEnumerator() => provider.Enumerate<T>(Expression);
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 

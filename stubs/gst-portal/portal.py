@@ -36,6 +36,11 @@ def now(hours=0):
     return (datetime.datetime.now() + datetime.timedelta(hours=hours)).strftime("%Y-%m-%d %H:%M:%S")
 
 
+def bad_vehicle_type(transport):
+    """The vehicle type is R (regular) or O (over-dimensional cargo), when one is given."""
+    return (transport or {}).get("VehType") not in (None, "", "R", "O")
+
+
 def error(code, message, info=None):
     body = {"Status": 0, "ErrorDetails": [{"ErrorCode": code, "ErrorMessage": message}]}
     if info:
@@ -93,6 +98,8 @@ class Portal(BaseHTTPRequestHandler):
         if path.endswith("/eicore/v1.03/invoice"):
             return self.reply(self.register(session, data))
         if path.endswith("/eiewb/v1.03/ewaybill"):
+            if bad_vehicle_type(data):
+                return self.reply(error("5002", "Invalid JSON: VehType must be R or O"))
             irn = data.get("Irn")
             if irn not in invoices:
                 return self.reply(error("4003", "Requested IRN is not yet generated"))
@@ -139,6 +146,8 @@ class Portal(BaseHTTPRequestHandler):
             ("ValDtls", invoice.get("ValDtls"))] if not value]
         if missing:
             return error("5002", "Invalid JSON: " + ", ".join(missing) + " required")
+        if bad_vehicle_type(invoice.get("EwbDtls")):
+            return error("5002", "Invalid JSON: EwbDtls.VehType must be R or O")
         if invoice["SellerDtls"]["Gstin"] != session[0]:
             return error("2143", "GSTIN - " + invoice["SellerDtls"]["Gstin"] + " does not belong to the logged-in user")
         doc = invoice["DocDtls"]

@@ -152,8 +152,8 @@ namespace EInvoice.Repository
                     var asn = context.tcisli952110.Where(x => x.t_docn == invoiceNum && x.t_dodt == v.t_dcdt).ToList();
                     // The QR payload is e-way bill number/supplier GSTIN/e-way bill date, joined
                     // by "/".
-                    var rig = new QRCoder.QRCode(new QRCodeGenerator().CreateQrCode(v?.t_ewno + "/" + v?.t_sgst + "/" + v?.t_ewdt, QRCodeGenerator.ECCLevel.Q)).GetGraphic(20);
-                    htmlContent = htmlContent.Replace("[QRCode]", String.Format("data:image/png;base64,{0}", Convert.ToBase64String(BitmapToBytesCode(rig))));
+                    using (var rig = new QRCoder.QRCode(new QRCodeGenerator().CreateQrCode(v?.t_ewno + "/" + v?.t_sgst + "/" + v?.t_ewdt, QRCodeGenerator.ECCLevel.Q)).GetGraphic(20))
+                        htmlContent = htmlContent.Replace("[QRCode]", String.Format("data:image/png;base64,{0}", Convert.ToBase64String(BitmapToBytesCode(rig))));
                     htmlContent = htmlContent.Replace("[EwayBillNo]", HttpUtility.HtmlEncode(v?.t_ewno));
                     htmlContent = htmlContent.Replace("[EwayBillDate]", HttpUtility.HtmlEncode(v?.t_ewdt));
                     htmlContent = htmlContent.Replace("[GeneratedBy]", HttpUtility.HtmlEncode(v?.t_sgst + " - " + v?.t_slna));
@@ -350,7 +350,7 @@ namespace EInvoice.Repository
                     }
                     // Items are ordered by t_iser and then t_item, which fixes the row order of
                     // the printed table and of the totals.
-                    var invoiceItems = context.tcisli952110.Where(x => x.t_docn == invoiceNum && x.t_dodt == invoiceDate && x.t_comp == companyCode).OrderBy(x => new { x.t_iser, x.t_item }).ToList();
+                    var invoiceItems = context.tcisli952110.Where(x => x.t_docn == invoiceNum && x.t_dodt == invoiceDate && x.t_comp == companyCode).OrderBy(x => x.t_iser).ThenBy(x => x.t_item).ToList();
                     // The counter is saved at once, so it goes up even if rendering later in this
                     // method throws.
                     if(countType == 1)
@@ -369,8 +369,8 @@ namespace EInvoice.Repository
                     {
                         // Error correction level Q with 22 pixels per module gives a large image
                         // that can still be scanned when printed.
-                        var generatorGraphic = new QRCode(qrCodeGenerator.CreateQrCode(invoice.t_qrcode, QRCodeGenerator.ECCLevel.Q)).GetGraphic(22);
-                        htmlContent = htmlContent.Replace("[QRCode]", String.Format("data:image/png;base64,{0}", Convert.ToBase64String(BitmapToBytesCode(generatorGraphic))));
+                        using (var generatorGraphic = new QRCode(qrCodeGenerator.CreateQrCode(invoice.t_qrcode, QRCodeGenerator.ECCLevel.Q)).GetGraphic(22))
+                            htmlContent = htmlContent.Replace("[QRCode]", String.Format("data:image/png;base64,{0}", Convert.ToBase64String(BitmapToBytesCode(generatorGraphic))));
                     }
 
                     BarcodeWriter writer = new BarcodeWriter();
@@ -1207,12 +1207,11 @@ namespace EInvoice.Repository
             }
             catch (WebException webException)
             {
-                // A WebException without a response, such as a DNS or connection failure, is not
-                // logged here. Flow continues with the unchanged initial response object.
-                if (webException.Response != null)
+                // A WebException without a response, such as a DNS or connection failure, has no
+                // status. It takes the default branch below and is recorded like any other failure.
                 {
                     var httpResponse = (HttpWebResponse)webException.Response;
-                    switch ((int)httpResponse.StatusCode)
+                    switch (httpResponse == null ? 0 : (int)httpResponse.StatusCode)
                     {
                         // A 401 is treated as an expired cached token. The first stored token with no GSTIN is
                         // deleted, so GetSetAuthToken has to fetch and store a new one, and the
@@ -1236,10 +1235,10 @@ namespace EInvoice.Repository
                             }
                             catch (WebException webEx)
                             {
-                                // On the retry, webEx.Response is cast without a null check,
-                                // unlike the outer handler.
+                                // On the retry too, a failure without a response takes the
+                                // default branch.
                                 httpResponse = (HttpWebResponse)webEx.Response;
-                                switch ((int)httpResponse.StatusCode)
+                                switch (httpResponse == null ? 0 : (int)httpResponse.StatusCode)
                                 {
                                     // A 400 body is read as a JSON array of messages, and they are
                                     // joined with ", " into the error text that is stored and
@@ -1249,6 +1248,7 @@ namespace EInvoice.Repository
                                         var errStream = httpResponse.GetResponseStream();
                                         var errInputstr = new StreamReader(errStream);
                                         string errResponseRead = errInputstr.ReadToEnd();
+                                        httpResponse.Close();
                                         var errBadRequest = new JavaScriptSerializer().Deserialize<List<BadRequestResponseVM>>(errResponseRead);
                                         err = string.Join(", ", errBadRequest.Select(x => x.Message));
 
@@ -1313,6 +1313,7 @@ namespace EInvoice.Repository
                             var stream = httpResponse.GetResponseStream();
                             var inputstr = new StreamReader(stream);
                             string responseRead = inputstr.ReadToEnd();
+                            httpResponse.Close();
                             var badRequest = new JavaScriptSerializer().Deserialize<List<BadRequestResponseVM>>(responseRead);
                             err = string.Join(", ", badRequest.Select(x => x.Message));
 
@@ -1339,8 +1340,8 @@ namespace EInvoice.Repository
                             }
 
                             break;
-                        // Other HTTP statuses on the first attempt record only the base exception
-                        // message.
+                        // Other HTTP statuses on the first attempt, and failures without a
+                        // response, record only the base exception message.
                         default:
                             err = webException.GetBaseException().Message;
 

@@ -56,10 +56,10 @@ namespace EInvoice.App_Code
                     else
                     {
                     }
-                    // The path is relative to the process working directory, not the executable
-                    // folder, so launching from elsewhere makes the open throw and the method
-                    // return null.
-                    using (var reader = File.OpenText(Directory.GetCurrentDirectory() + "/Content/PublicKey/einv_sandbox.pem"))
+                    // The path is relative to the executable folder, not the process working
+                    // directory, so the key is found whatever folder the scheduler starts the
+                    // job in.
+                    using (var reader = File.OpenText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Content/PublicKey/einv_sandbox.pem")))
                     {
                         // Stripping the PEM armour and line feeds leaves the base64 body that
                         // EncryptData decodes. A "\r" in a CRLF file is left in place;
@@ -110,6 +110,7 @@ namespace EInvoice.App_Code
                         // synchronous by design of its callers.
                         var response = httpClient.PostAsync(url, new StringContent(strModel, Encoding.UTF8, "application/json")).Result;
                         var responseJson = response.Content.ReadAsStringAsync().Result;
+                        httpClient.Dispose();
                         var responsemodel = JsonConvert.DeserializeObject<AuthResponse>(responseJson);
                         // Throws, and so returns null via the catch, when the reply has no Data,
                         // for example on a rejected login. On success Sek holds the base64 of the
@@ -196,6 +197,7 @@ namespace EInvoice.App_Code
                     // the error logging below.
                     var httpResponse2 = httpWebRequest2.GetResponse();
                     string content = new StreamReader(httpResponse2.GetResponseStream()).ReadToEnd();
+                    httpResponse2.Close();
 
                     // "4002" is matched anywhere in the raw reply text, not just in an error code
                     // field.
@@ -220,6 +222,7 @@ namespace EInvoice.App_Code
 
                         var httpResponse3 = httpWebRequest3.GetResponse();
                         content = new StreamReader(httpResponse3.GetResponseStream()).ReadToEnd();
+                        httpResponse3.Close();
                     }
 
                     var response = serializer2.Deserialize<InvoiceResponsePayLoad>(content);
@@ -318,6 +321,7 @@ namespace EInvoice.App_Code
 
                     var httpResponse2 = httpWebRequest2.GetResponse();
                     string content = new StreamReader(httpResponse2.GetResponseStream()).ReadToEnd();
+                    httpResponse2.Close();
                     // Both markers must appear, so other replies containing 2150 are not treated
                     // as duplicates.
                     if (content.Contains("2150") && content.Contains("Duplicate IRN"))
@@ -341,6 +345,7 @@ namespace EInvoice.App_Code
 
                         var httpResponse3 = httpWebRequest3.GetResponse();
                         content = new StreamReader(httpResponse3.GetResponseStream()).ReadToEnd();
+                        httpResponse3.Close();
                     }
                     var response = serializer2.Deserialize<InvoiceResponsePayLoad>(content);
                     // Unlike GenerateEWayBill, any reply without Data is logged, whether or not
@@ -376,8 +381,7 @@ namespace EInvoice.App_Code
 
         /// <summary>
         /// OAuth password grant against the ERP's SSO; returns null on any failure. Credentials
-        /// travel in the query string and are not URL-encoded, so reserved characters in them
-        /// change the request.
+        /// travel URL-encoded in the query string.
         /// </summary>
         public static AuthMingleResponse GetMingleAuthToken()
         {
@@ -398,11 +402,12 @@ namespace EInvoice.App_Code
 
                     HttpClient httpClient = new HttpClient();
                     var url = Host("MingleSsoHost", "https://mingle-sso.eu1.inforcloudsuite.com:443") + "/TENANT_ID/as/token.oauth2?grant_type=password"
-                        + "&username=" + username + "&password=" + password
-                        + "&client_id=" + clientid + "&client_secret=" + clientsecret;
+                        + "&username=" + WebUtility.UrlEncode(username) + "&password=" + WebUtility.UrlEncode(password)
+                        + "&client_id=" + WebUtility.UrlEncode(clientid) + "&client_secret=" + WebUtility.UrlEncode(clientsecret);
 
                     var response = httpClient.PostAsync(url, new StringContent(string.Empty, Encoding.UTF8, "application/json")).Result;
                     var responseJson = response.Content.ReadAsStringAsync().Result;
+                    httpClient.Dispose();
                     var responsemodel = JsonConvert.DeserializeObject<AuthMingleResponse>(responseJson);
                     return responsemodel;
                 }
@@ -444,6 +449,7 @@ namespace EInvoice.App_Code
             }
             var httpResponse = httpWebRequest.GetResponse();
             var response = new StreamReader(httpResponse.GetResponseStream()).ReadToEnd();
+            httpResponse.Close();
 
             // An empty reply yields an empty list, which makes Main stop after this step.
             if (!string.IsNullOrWhiteSpace(response))
@@ -524,6 +530,7 @@ namespace EInvoice.App_Code
                     }
                     var httpResponseIRN = httpWebRequestIRN.GetResponse();
                     var responseIRN = new StreamReader(httpResponseIRN.GetResponseStream()).ReadToEnd();
+                    httpResponseIRN.Close();
                     if (!string.IsNullOrWhiteSpace(responseIRN))
                     {
                         context.MingleApiResponses.Add(new MingleApiResponse
@@ -571,7 +578,7 @@ namespace EInvoice.App_Code
                             var errorString = invoiceRes.ErrorDetails != null ? string.Join(", ", invoiceRes.ErrorDetails.Select(x => x.ErrorMessage)) : "Error in Invoice";
                             // Remarks are capped at 100 characters; for a 250-character message
                             // only the first 100 are sent.
-                            destinationErr += "<EinvoiceAPI><InvoiceNo>" + failedHeader.t_dcno + "</InvoiceNo><RecordStatus>E</RecordStatus><Remarks>" + errorString.Substring(0, Math.Min(100, errorString.Length)) + "</Remarks></EinvoiceAPI>";
+                            destinationErr += "<EinvoiceAPI><InvoiceNo>" + failedHeader.t_dcno + "</InvoiceNo><RecordStatus>E</RecordStatus><Remarks>" + System.Security.SecurityElement.Escape(errorString.Substring(0, Math.Min(100, errorString.Length))) + "</Remarks></EinvoiceAPI>";
                         }
 
                     }
@@ -584,6 +591,7 @@ namespace EInvoice.App_Code
                     }
                     var httpResponseErr = httpWebRequestErr.GetResponse();
                     var responseErr = new StreamReader(httpResponseErr.GetResponseStream()).ReadToEnd();
+                    httpResponseErr.Close();
                     if (!string.IsNullOrWhiteSpace(responseErr))
                     {
                         context.MingleApiResponses.Add(new MingleApiResponse
