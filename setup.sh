@@ -29,4 +29,4 @@ nohup /usr/bin/python3 stubs/asn-portal/asn.py 8083 >/tmp/einvoice/asn.log 2>&1 
 nohup /usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:2525 >/tmp/einvoice/mail.log 2>&1 &
 
 dotnet build EInvoice.sln -v q -nologo
-bash 001_EInvoice/start.sh
+bash EInvoice/start.sh

@@ -12,7 +12,7 @@ using Xunit;
 namespace EInvoice.Tests
 {
     /// <summary>
-    /// The web part as started in its host (001_EInvoice/start.sh): the sign-in callback through the
+    /// The web part as started in its host (EInvoice/start.sh): the sign-in callback through the
     /// project's Startup, as the OWIN stand-in's module joins it.
     /// </summary>
     public class SignInTests
@@ -83,7 +83,7 @@ namespace EInvoice.Tests
         [Fact]
         public void AnUnreadableTokenIsLoggedAndSentBackToTheLoginPage()
         {
-            var log = Path.Combine(Db.Root, "001_EInvoice", "src", "App_Data", "Log.txt");
+            var log = Path.Combine(Db.Root, "EInvoice", "src", "App_Data", "Log.txt");
             var before = File.Exists(log) ? File.ReadAllLines(log).Length : 0;
 
             using (var response = PostToken("not-a-token"))

@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Starts the web part (built by setup.sh) on http://127.0.0.1:8080: fastcgi-mono-server4 hosting
-# 001_EInvoice/src, behind nginx.
+# EInvoice/src, behind nginx.
 set -euo pipefail
 cd "$(dirname "$0")"
 mkdir -p /tmp/einvoice
