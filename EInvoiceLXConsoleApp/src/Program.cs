@@ -499,8 +499,8 @@ namespace EInvoiceLXConsoleApp
                     {
                         jsonData.RefDtls.PrecDocDtls = precDocDtls;
                     }
-                    List<AddlDocDtls> livngAbtDtls = new List<AddlDocDtls>();
-                    jsonData.AddlDocDtls = livngAbtDtls;
+                    List<AddlDocDtls> addlDocDtls = new List<AddlDocDtls>();
+                    jsonData.AddlDocDtls = addlDocDtls;
                     jsonData.ExpDtls = new ExpDtls()
                     {
                         ShipBNo = Utility.TrimValue(dbSIH.t_shno),
@@ -628,17 +628,17 @@ namespace EInvoiceLXConsoleApp
                     // failure report reads, and the invoice is flagged and returned, so it is
                     // reported as failed instead of being sent again unseen. A second context is
                     // used, so the save does not depend on the changes this one could not save.
-                    using (var calverplc = new EInvoiceEntities())
+                    using (var errorContext = new EInvoiceEntities())
                     {
-                        calverplc.ErrorDetails.Add(new ErrorDetail
+                        errorContext.ErrorDetails.Add(new ErrorDetail
                         {
                             Invoice_Num = invoiceNumber,
                             Moduleid = moduleId,
                             ErrorDetails = JsonConvert.SerializeObject(new InvoiceResponsePayLoad { ErrorDetails = new List<ErrorDetails> { new ErrorDetails { ErrorMessage = ex.Message } } }),
                             ErrorDate = DateTime.Now,
                         });
-                        calverplc.tcisli951110.First(x => x.t_dcno == invoiceNumber).t_eror = true;
-                        calverplc.SaveChanges();
+                        errorContext.tcisli951110.First(x => x.t_dcno == invoiceNumber).t_eror = true;
+                        errorContext.SaveChanges();
                     }
                     invoices.Add(invoiceNumber);
                 }

@@ -145,39 +145,39 @@ namespace EInvoice.Repository
                 {
                     // The lookup uses only the document number, not the date or company. If no row
                     // matches, the increment on the next line throws before anything is saved.
-                    var v = context.tcisli951110.FirstOrDefault(x => x.t_dcno == invoiceNum);
-                    v.PrintedEwayBillCount = v.PrintedEwayBillCount + 1;
+                    var invoice = context.tcisli951110.FirstOrDefault(x => x.t_dcno == invoiceNum);
+                    invoice.PrintedEwayBillCount = invoice.PrintedEwayBillCount + 1;
                     // Items are matched on number and the header's date, so the HSN list below
                     // only covers lines from the same document.
-                    var asn = context.tcisli952110.Where(x => x.t_docn == invoiceNum && x.t_dodt == v.t_dcdt).ToList();
+                    var invoiceItems = context.tcisli952110.Where(x => x.t_docn == invoiceNum && x.t_dodt == invoice.t_dcdt).ToList();
                     // The QR payload is e-way bill number/supplier GSTIN/e-way bill date, joined
                     // by "/".
-                    using (var rig = new QRCoder.QRCode(new QRCodeGenerator().CreateQrCode(v?.t_ewno + "/" + v?.t_sgst + "/" + v?.t_ewdt, QRCodeGenerator.ECCLevel.Q)).GetGraphic(20))
-                        htmlContent = htmlContent.Replace("[QRCode]", String.Format("data:image/png;base64,{0}", Convert.ToBase64String(BitmapToBytesCode(rig))));
-                    htmlContent = htmlContent.Replace("[EwayBillNo]", HttpUtility.HtmlEncode(v?.t_ewno));
-                    htmlContent = htmlContent.Replace("[EwayBillDate]", HttpUtility.HtmlEncode(v?.t_ewdt));
-                    htmlContent = htmlContent.Replace("[GeneratedBy]", HttpUtility.HtmlEncode(v?.t_sgst + " - " + v?.t_slna));
-                    htmlContent = htmlContent.Replace("[ValidFrom]", HttpUtility.HtmlEncode(v?.t_ewdt));
-                    htmlContent = htmlContent.Replace("[ValidUntil]", HttpUtility.HtmlEncode(v?.t_ewvl));
-                    htmlContent = htmlContent.Replace("[GSTINofSupplier]", HttpUtility.HtmlEncode(v?.t_sgst));
-                    htmlContent = htmlContent.Replace("[PlaceofDispatch]", HttpUtility.HtmlEncode(v?.t_dilo));
-                    htmlContent = htmlContent.Replace("[GSTINofRecipient]", HttpUtility.HtmlEncode(v?.t_bgst));
-                    htmlContent = htmlContent.Replace("[PlaceofDelivery]", HttpUtility.HtmlEncode(v?.t_bylc));
-                    htmlContent = htmlContent.Replace("[DocumentNo]", HttpUtility.HtmlEncode(v?.t_dcno));
-                    htmlContent = htmlContent.Replace("[DocumentDate]", v?.t_dcdt.ToString("dd/MM/yyyy"));
-                    htmlContent = htmlContent.Replace("[TransactionType]", HttpUtility.HtmlEncode(v?.t_modp));
-                    htmlContent = htmlContent.Replace("[ValueofGoods]", v?.t_tavl.ToString());
+                    using (var qrCodeImage = new QRCoder.QRCode(new QRCodeGenerator().CreateQrCode(invoice?.t_ewno + "/" + invoice?.t_sgst + "/" + invoice?.t_ewdt, QRCodeGenerator.ECCLevel.Q)).GetGraphic(20))
+                        htmlContent = htmlContent.Replace("[QRCode]", String.Format("data:image/png;base64,{0}", Convert.ToBase64String(BitmapToBytesCode(qrCodeImage))));
+                    htmlContent = htmlContent.Replace("[EwayBillNo]", HttpUtility.HtmlEncode(invoice?.t_ewno));
+                    htmlContent = htmlContent.Replace("[EwayBillDate]", HttpUtility.HtmlEncode(invoice?.t_ewdt));
+                    htmlContent = htmlContent.Replace("[GeneratedBy]", HttpUtility.HtmlEncode(invoice?.t_sgst + " - " + invoice?.t_slna));
+                    htmlContent = htmlContent.Replace("[ValidFrom]", HttpUtility.HtmlEncode(invoice?.t_ewdt));
+                    htmlContent = htmlContent.Replace("[ValidUntil]", HttpUtility.HtmlEncode(invoice?.t_ewvl));
+                    htmlContent = htmlContent.Replace("[GSTINofSupplier]", HttpUtility.HtmlEncode(invoice?.t_sgst));
+                    htmlContent = htmlContent.Replace("[PlaceofDispatch]", HttpUtility.HtmlEncode(invoice?.t_dilo));
+                    htmlContent = htmlContent.Replace("[GSTINofRecipient]", HttpUtility.HtmlEncode(invoice?.t_bgst));
+                    htmlContent = htmlContent.Replace("[PlaceofDelivery]", HttpUtility.HtmlEncode(invoice?.t_bylc));
+                    htmlContent = htmlContent.Replace("[DocumentNo]", HttpUtility.HtmlEncode(invoice?.t_dcno));
+                    htmlContent = htmlContent.Replace("[DocumentDate]", invoice?.t_dcdt.ToString("dd/MM/yyyy"));
+                    htmlContent = htmlContent.Replace("[TransactionType]", HttpUtility.HtmlEncode(invoice?.t_modp));
+                    htmlContent = htmlContent.Replace("[ValueofGoods]", invoice?.t_tavl.ToString());
                     // HSN codes from all matched lines are joined with ", ". Duplicates are kept.
-                    htmlContent = htmlContent.Replace("[HSNCode]", HttpUtility.HtmlEncode(string.Join(", ", asn.Select(x => x.t_hncd).ToList())));
+                    htmlContent = htmlContent.Replace("[HSNCode]", HttpUtility.HtmlEncode(string.Join(", ", invoiceItems.Select(x => x.t_hncd).ToList())));
                     htmlContent = htmlContent.Replace("[ReasonforTransportation]", "Outward - Supply");
-                    htmlContent = htmlContent.Replace("[Transporter]", HttpUtility.HtmlEncode(String.Format("{0} & {1}", v?.t_trid, v?.t_trsm)));
-                    // ToString on the mode is called without "?.". If this branch gets this far, v
+                    htmlContent = htmlContent.Replace("[Transporter]", HttpUtility.HtmlEncode(String.Format("{0} & {1}", invoice?.t_trid, invoice?.t_trsm)));
+                    // ToString on the mode is called without "?.". If this branch gets this far, invoice
                     // is already known to be non-null.
-                    htmlContent = htmlContent.Replace("[Mode]", HttpUtility.HtmlEncode(v?.t_trmd.ToString()));
-                    htmlContent = htmlContent.Replace("[VehicleTransDocNoDate]", HttpUtility.HtmlEncode(String.Format("{0} / {1} & {2}", v?.t_vhno, v?.t_trdc, v?.t_trdt)));
-                    htmlContent = htmlContent.Replace("[From]", HttpUtility.HtmlEncode(v?.t_trsm));
-                    htmlContent = htmlContent.Replace("[EnteredDate]", v?.t_dcdt.ToString("dd/MM/yyyy"));
-                    htmlContent = htmlContent.Replace("[EnteredBy]", HttpUtility.HtmlEncode(v?.t_sgst));
+                    htmlContent = htmlContent.Replace("[Mode]", HttpUtility.HtmlEncode(invoice?.t_trmd.ToString()));
+                    htmlContent = htmlContent.Replace("[VehicleTransDocNoDate]", HttpUtility.HtmlEncode(String.Format("{0} / {1} & {2}", invoice?.t_vhno, invoice?.t_trdc, invoice?.t_trdt)));
+                    htmlContent = htmlContent.Replace("[From]", HttpUtility.HtmlEncode(invoice?.t_trsm));
+                    htmlContent = htmlContent.Replace("[EnteredDate]", invoice?.t_dcdt.ToString("dd/MM/yyyy"));
+                    htmlContent = htmlContent.Replace("[EnteredBy]", HttpUtility.HtmlEncode(invoice?.t_sgst));
                     htmlContent = htmlContent.Replace("[CEWBNo]", "-");
                     htmlContent = htmlContent.Replace("[MultiVehInfo]", "-");
                 }
@@ -459,10 +459,10 @@ namespace EInvoice.Repository
 
                     // State names are looked up by code. An unknown code leaves the field empty,
                     // because HtmlEncode of null returns an empty string.
-                    var detail1 = context.State_Code_Maintenance.FirstOrDefault(x => x.State_Code == invoice.t_byps)?.State_Name;
-                    htmlContent = htmlContent.Replace("[StateName1]", HttpUtility.HtmlEncode(detail1));
-                    detail1 = context.State_Code_Maintenance.FirstOrDefault(x => x.State_Code == invoice.t_shsc)?.State_Name;
-                    htmlContent = htmlContent.Replace("[StateName2]", HttpUtility.HtmlEncode(detail1));
+                    var stateName = context.State_Code_Maintenance.FirstOrDefault(x => x.State_Code == invoice.t_byps)?.State_Name;
+                    htmlContent = htmlContent.Replace("[StateName1]", HttpUtility.HtmlEncode(stateName));
+                    stateName = context.State_Code_Maintenance.FirstOrDefault(x => x.State_Code == invoice.t_shsc)?.State_Name;
+                    htmlContent = htmlContent.Replace("[StateName2]", HttpUtility.HtmlEncode(stateName));
 
                     // The unit shown in the header comes only from the first item.
                     htmlContent = htmlContent.Replace("[t_uqcc]", HttpUtility.HtmlEncode(invoiceItems.FirstOrDefault()?.t_uqcc));
@@ -585,8 +585,8 @@ namespace EInvoice.Repository
                 var invoice = context.tcisli951110.FirstOrDefault(x => x.t_dcno == invoiceNum && x.t_dcdt == invoiceDate && x.t_comp == companyCode);
                 if (invoice != null)
                 {
-                    var getSellanex = context.SellanexCustomerMasters.FirstOrDefault(x => !x.IsDeleted && x.CustomerCode == invoice.t_bcst && x.CustGroup.ToLower() == "fiat");
-                    if (getSellanex != null)
+                    var getFiat = context.SellanexCustomerMasters.FirstOrDefault(x => !x.IsDeleted && x.CustomerCode == invoice.t_bcst && x.CustGroup.ToLower() == "fiat");
+                    if (getFiat != null)
                     {
                         return true;
                     }
@@ -1094,8 +1094,8 @@ namespace EInvoice.Repository
         {
             using (var context = new EInvoice.Models.EInvoiceEntities())
             {
-                var posStatecode = context.State_Code_Maintenance.FirstOrDefault(x => x.State_Code.Trim() == stateCode)?.State_Name?.Trim();
-                return posStatecode;
+                var stateName = context.State_Code_Maintenance.FirstOrDefault(x => x.State_Code.Trim() == stateCode)?.State_Name?.Trim();
+                return stateName;
             }
         }
         /// <summary>

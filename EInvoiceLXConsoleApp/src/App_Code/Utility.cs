@@ -230,9 +230,9 @@ namespace EInvoice.App_Code
                     {
                         // A second context is used for the error row, so saving it does not depend
                         // on the outer context.
-                        using (var calverplc = new EInvoiceEntities())
+                        using (var errorContext = new EInvoiceEntities())
                         {
-                            calverplc.ErrorDetails.Add(new ErrorDetail
+                            errorContext.ErrorDetails.Add(new ErrorDetail
                             {
                                 Invoice_Num = invoiceNumber,
                                 Moduleid = moduleId,
@@ -243,7 +243,7 @@ namespace EInvoice.App_Code
                             // The mail goes out before SaveChanges, so a failed save still leaves
                             // the mail sent.
                             Utility.SendMail("errorlog@mail.example", "", "", "EinvoiceErrorLOG", errmsg, "ErrorDetails", null, true);
-                            calverplc.SaveChanges();
+                            errorContext.SaveChanges();
 
                         }
                     }
@@ -352,9 +352,9 @@ namespace EInvoice.App_Code
                     // ErrorDetails is set.
                     if (response.Data == null)
                     {
-                        using (var calverplc = new EInvoiceEntities())
+                        using (var errorContext = new EInvoiceEntities())
                         {
-                            calverplc.ErrorDetails.Add(new ErrorDetail
+                            errorContext.ErrorDetails.Add(new ErrorDetail
                             {
                                 Invoice_Num = invoiceNumber,
                                 Moduleid = moduleId,
@@ -363,7 +363,7 @@ namespace EInvoice.App_Code
                             });
                             var errmsg = invoiceNumber + "  " + content;
                             Utility.SendMail("errorlog@mail.example", "", "", "EinvoiceErrorLOG", errmsg, "ErrorDetails", null, true);
-                            calverplc.SaveChanges();
+                            errorContext.SaveChanges();
                         }
                     }
                     var data = response.Data != null ? DecryptBySymmetricKey(response.Data.ToString(), Convert.FromBase64String(authToken?.SEK)) : null;
@@ -647,16 +647,16 @@ namespace EInvoice.App_Code
                 byte[] inBytes = Convert.FromBase64String(text);
                 byte[] secretkeyByte = Convert.FromBase64String(sek);
 
-                AesManaged tdes = new AesManaged();
-                tdes.KeySize = 256;
-                tdes.BlockSize = 128;
-                tdes.Key = secretkeyByte;
-                tdes.Mode = CipherMode.ECB;
-                tdes.Padding = PaddingMode.PKCS7;
+                AesManaged aes = new AesManaged();
+                aes.KeySize = 256;
+                aes.BlockSize = 128;
+                aes.Key = secretkeyByte;
+                aes.Mode = CipherMode.ECB;
+                aes.Padding = PaddingMode.PKCS7;
 
-                ICryptoTransform cTransform = tdes.CreateEncryptor();
+                ICryptoTransform cTransform = aes.CreateEncryptor();
                 Byte[] resultArray = cTransform.TransformFinalBlock(inBytes, 0, inBytes.Length);
-                tdes.Clear();
+                aes.Clear();
 
                 var result = Convert.ToBase64String(resultArray, 0, resultArray.Length);
                 return result;
@@ -743,16 +743,16 @@ namespace EInvoice.App_Code
                 byte[] inBytes = Convert.FromBase64String(encryptedText);
                 byte[] secretkeyByte = key;
 
-                AesManaged tdes = new AesManaged();
-                tdes.KeySize = 256;
-                tdes.BlockSize = 128;
-                tdes.Key = secretkeyByte;
-                tdes.Mode = CipherMode.ECB;
-                tdes.Padding = PaddingMode.PKCS7;
+                AesManaged aes = new AesManaged();
+                aes.KeySize = 256;
+                aes.BlockSize = 128;
+                aes.Key = secretkeyByte;
+                aes.Mode = CipherMode.ECB;
+                aes.Padding = PaddingMode.PKCS7;
 
-                ICryptoTransform cTransform = tdes.CreateDecryptor();
+                ICryptoTransform cTransform = aes.CreateDecryptor();
                 Byte[] resultArray = cTransform.TransformFinalBlock(inBytes, 0, inBytes.Length);
-                tdes.Clear();
+                aes.Clear();
 
                 var result = Convert.ToBase64String(resultArray, 0, resultArray.Length);
                 return result;
