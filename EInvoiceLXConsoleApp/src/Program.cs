@@ -19,10 +19,8 @@ namespace EInvoiceLXConsoleApp
             try
             {
                 // French culture with "." as decimal separator and a dd/MM/yyyy short date
-                // pattern, so dates from the ERP parse day-first. The Clone result is discarded by
-                // the next line.
-                CultureInfo ci = (CultureInfo)CultureInfo.CurrentCulture.Clone();
-                ci = new System.Globalization.CultureInfo("fr-FR");
+                // pattern, so dates from the ERP parse day-first.
+                CultureInfo ci = new System.Globalization.CultureInfo("fr-FR");
 
                 ci.NumberFormat.NumberDecimalSeparator = ".";
                 ci.DateTimeFormat.ShortDatePattern = Utility.DateTimeFormat;
@@ -66,7 +64,7 @@ namespace EInvoiceLXConsoleApp
                             {
                                 foreach (var header in headers)
                                 {
-                                    GenerateIRN(header.t_dcno, 110);// Step-5: Generate IRN & QRCode
+                                    GenerateIRN(header.t_dcno, (int)ModuleEnum.Lx);// Step-5: Generate IRN & QRCode
                                 }
                             }
                         }
@@ -85,7 +83,7 @@ namespace EInvoiceLXConsoleApp
                         ErrorDate = DateTime.Now,
                         ErrorDetails=ex.Message,
                         Invoice_Num="",
-                        Moduleid=110
+                        Moduleid=(int)ModuleEnum.Lx
                     });
                     entity.SaveChanges();
                 }
@@ -161,7 +159,7 @@ namespace EInvoiceLXConsoleApp
                         authentication.AuthToken = apiResponse.access_token;
                         // The expiry is the current time plus expires_in seconds; for example,
                         // 3600 gives one hour from now.
-                        authentication.TokenExpiry = Convert.ToDateTime(DateTime.Now.AddSeconds(apiResponse.expires_in));
+                        authentication.TokenExpiry = DateTime.Now.AddSeconds(apiResponse.expires_in);
                         dataContext.SaveChanges();
                         return apiResponse?.access_token;
                     }
@@ -178,7 +176,7 @@ namespace EInvoiceLXConsoleApp
                         dataContext.Authentications.Add(new Authentication
                         {
                             AuthToken = apiResponse.access_token,
-                            TokenExpiry = Convert.ToDateTime(DateTime.Now.AddSeconds(apiResponse.expires_in))
+                            TokenExpiry = DateTime.Now.AddSeconds(apiResponse.expires_in)
                         });
                         dataContext.SaveChanges();
                         return apiResponse?.access_token;
@@ -274,7 +272,7 @@ namespace EInvoiceLXConsoleApp
                 {
                     // An exception for one invoice is logged and flags it, so the rest of the
                     // batch still runs and the invoice is reported as failed.
-                    invoices.AddRange(GenerateIRN(dbSIH.t_dcno, 110, parameterConfigurations, suppliers));
+                    invoices.AddRange(GenerateIRN(dbSIH.t_dcno, (int)ModuleEnum.Lx, parameterConfigurations, suppliers));
                 }
             }
 
@@ -447,7 +445,7 @@ namespace EInvoiceLXConsoleApp
                         RndOffAmt = Math.Round(Convert.ToDouble(dbSIH.t_roam), 2),
                         OthChrg = Math.Round(Convert.ToDouble(dbSIH.t_ocdo), 2),
                         Discount = Math.Round(Convert.ToDouble(dbSIH.t_dsdo), 2),
-                        TotInvVal = Math.Round((Convert.ToDouble(totalItemVal) + Convert.ToDouble(dbSIH.t_ocdo) - Convert.ToDouble(dbSIH.t_dsdo)), 2),
+                        TotInvVal = Math.Round((totalItemVal + Convert.ToDouble(dbSIH.t_ocdo) - Convert.ToDouble(dbSIH.t_dsdo)), 2),
                         TotInvValFc = Math.Round(dbSIH.t_tnvf != null ? Convert.ToDouble(dbSIH.t_tnvf) : 0, 2)
                     };
                     jsonData.PayDtls = new PayDtls()
@@ -471,7 +469,7 @@ namespace EInvoiceLXConsoleApp
                         precDocDtls.Add(new PrecDocDtls()
                         {
                             InvNo = Utility.TrimValue(dbSIH.t_prin),
-                            InvDt = string.IsNullOrEmpty(dbSIH.t_pidt.ToString()) ? (string)null : dbSIH.t_pidt.ToString().Trim(),
+                            InvDt = string.IsNullOrEmpty(dbSIH.t_pidt.ToString()) ? null : dbSIH.t_pidt.ToString().Trim(),
                             OthRefNo = Utility.TrimValue(dbSIH.t_oref)
                         });
                     }
@@ -504,7 +502,7 @@ namespace EInvoiceLXConsoleApp
                     jsonData.ExpDtls = new ExpDtls()
                     {
                         ShipBNo = Utility.TrimValue(dbSIH.t_shno),
-                        ShipBDt = dbSIH.t_shdt == null ? (string)null : Convert.ToDateTime(dbSIH.t_shdt.ToString().Trim()).ToString(Utility.DateTimeFormat),
+                        ShipBDt = dbSIH.t_shdt == null ? null : Convert.ToDateTime(dbSIH.t_shdt.ToString().Trim()).ToString(Utility.DateTimeFormat),
                         Port = Utility.TrimValue((dbSIH.t_spco == "EXPWP" || dbSIH.t_spco == "EXPWOP") ? portCodes.FirstOrDefault(x => x.ERPPortCode == dbSIH.t_port)?.Port_Code1.Trim() : dbSIH.t_port),
                         RefClm = Utility.TrimValue(dbSIH.t_clmr),
                         ForCur = Utility.TrimValue(dbSIH.t_frcr),

@@ -102,7 +102,7 @@ namespace EInvoice.App_Code
                         // The JSON is base64-encoded before RSA, and EncryptData then UTF-8
                         // encodes that base64 text. The portal receives RSA(base64(json)), not
                         // RSA(json).
-                        byte[] bytes_of_payloadstring = System.Text.ASCIIEncoding.UTF8.GetBytes(convertPayloadtoString);
+                        byte[] bytes_of_payloadstring = Encoding.UTF8.GetBytes(convertPayloadtoString);
                         model.Data = EncryptData(Convert.ToBase64String(bytes_of_payloadstring), filedata);
                         var strModel = JsonConvert.SerializeObject(model);
 
@@ -675,8 +675,7 @@ namespace EInvoice.App_Code
         public static byte[] GenerateSecureKey()
         {
             Aes generator = Aes.Create();
-            byte[] SAK = generator.Key;
-            return SAK;
+            return generator.Key;
         }
 
         /// <summary>
