@@ -1209,166 +1209,164 @@ namespace EInvoice.Repository
             {
                 // A WebException without a response, such as a DNS or connection failure, has no
                 // status. It takes the default branch below and is recorded like any other failure.
+                var httpResponse = (HttpWebResponse)webException.Response;
+                switch (httpResponse == null ? 0 : (int)httpResponse.StatusCode)
                 {
-                    var httpResponse = (HttpWebResponse)webException.Response;
-                    switch (httpResponse == null ? 0 : (int)httpResponse.StatusCode)
-                    {
-                        // A 401 is treated as an expired cached token. The first stored token with no GSTIN is
-                        // deleted, so GetSetAuthToken has to fetch and store a new one, and the
-                        // request is retried exactly once.
-                        case 401:
-                            //delete token
-                            using (var context = new EInvoice.Models.EInvoiceEntities())
+                    // A 401 is treated as an expired cached token. The first stored token with no GSTIN is
+                    // deleted, so GetSetAuthToken has to fetch and store a new one, and the
+                    // request is retried exactly once.
+                    case 401:
+                        //delete token
+                        using (var context = new EInvoice.Models.EInvoiceEntities())
+                        {
+                            // First() throws if the Authentications table holds no row without a GSTIN at
+                            // this point.
+                            var auth = context.Authentications.First(x => x.GSTIN == null);
+                            context.Authentications.Remove(auth);
+                            context.SaveChanges();
+                        }
+                        // This must come after the delete above. Otherwise GetSetAuthToken
+                        // would return the same rejected token from the cache.
+                        authCode = GetSetAuthToken();
+                        try
+                        {
+                            response = Utility.GenerateASN(asnRequest, authCode);
+                        }
+                        catch (WebException webEx)
+                        {
+                            // On the retry too, a failure without a response takes the
+                            // default branch.
+                            httpResponse = (HttpWebResponse)webEx.Response;
+                            switch (httpResponse == null ? 0 : (int)httpResponse.StatusCode)
                             {
-                                // First() throws if the Authentications table holds no row without a GSTIN at
-                                // this point.
-                                var auth = context.Authentications.First(x => x.GSTIN == null);
-                                context.Authentications.Remove(auth);
-                                context.SaveChanges();
-                            }
-                            // This must come after the delete above. Otherwise GetSetAuthToken
-                            // would return the same rejected token from the cache.
-                            authCode = GetSetAuthToken();
-                            try
-                            {
-                                response = Utility.GenerateASN(asnRequest, authCode);
-                            }
-                            catch (WebException webEx)
-                            {
-                                // On the retry too, a failure without a response takes the
-                                // default branch.
-                                httpResponse = (HttpWebResponse)webEx.Response;
-                                switch (httpResponse == null ? 0 : (int)httpResponse.StatusCode)
-                                {
-                                    // A 400 body is read as a JSON array of messages, and they are
-                                    // joined with ", " into the error text that is stored and
-                                    // returned.
-                                    case 400:
-                                        //handle error
-                                        var errStream = httpResponse.GetResponseStream();
-                                        var errInputstr = new StreamReader(errStream);
-                                        string errResponseRead = errInputstr.ReadToEnd();
-                                        httpResponse.Close();
-                                        var errBadRequest = new JavaScriptSerializer().Deserialize<List<BadRequestResponseVM>>(errResponseRead);
-                                        err = string.Join(", ", errBadRequest.Select(x => x.Message));
+                                // A 400 body is read as a JSON array of messages, and they are
+                                // joined with ", " into the error text that is stored and
+                                // returned.
+                                case 400:
+                                    //handle error
+                                    var errStream = httpResponse.GetResponseStream();
+                                    var errInputstr = new StreamReader(errStream);
+                                    string errResponseRead = errInputstr.ReadToEnd();
+                                    httpResponse.Close();
+                                    var errBadRequest = new JavaScriptSerializer().Deserialize<List<BadRequestResponseVM>>(errResponseRead);
+                                    err = string.Join(", ", errBadRequest.Select(x => x.Message));
 
-                                        using (var context = new EInvoice.Models.EInvoiceEntities())
+                                    using (var context = new EInvoice.Models.EInvoiceEntities())
+                                    {
+                                        context.ASNResponses.Add(new ASNResponse()
                                         {
-                                            context.ASNResponses.Add(new ASNResponse()
-                                            {
-                                                InvoiceNo = invoiceNum,
-                                                InvoiceDate = Convert.ToDateTime(invoiceDate),
-                                                CompCode = companyCode,
-                                                ERROR = err,
-                                                IsSuccess = false,
-                                                CreatedById = context.Users.First(x => x.UserCode == Utility.UserCode).UserId,
-                                                CreatedByDate = DateTime.Now,
-                                                Response = response != null ? new JavaScriptSerializer().Serialize(response) : string.Empty
-                                            });
-                                            context.SaveChanges();
+                                            InvoiceNo = invoiceNum,
+                                            InvoiceDate = Convert.ToDateTime(invoiceDate),
+                                            CompCode = companyCode,
+                                            ERROR = err,
+                                            IsSuccess = false,
+                                            CreatedById = context.Users.First(x => x.UserCode == Utility.UserCode).UserId,
+                                            CreatedByDate = DateTime.Now,
+                                            Response = response != null ? new JavaScriptSerializer().Serialize(response) : string.Empty
+                                        });
+                                        context.SaveChanges();
 
-                                            string fromMail = Utility.EmailId;
-                                            var adminUserId = context.webpages_UsersInRoles.Where(x => x.RoleId == 1).Select(x => x.UserId).ToList();
-                                            List<string> toMailId = context.Users.Where(x => adminUserId.Contains(x.UserId)).Select(x => x.Email).ToList();
-                                            string mailBody = string.Format("Dear,<br/><br/>Generate ASN request failed.<br/>Can you please check failed ASN Response message for Invoice: {0}.<br/><br/><b>Response:<b/> {1}<br/><br/>Thanks & Regards", invoiceNum, new JavaScriptSerializer().Serialize(response));
-                                            Utility.SendMail(fromMail, string.Join(",", toMailId), null, "ASN Responses", mailBody, string.Empty, null, true);
-                                        }
+                                        string fromMail = Utility.EmailId;
+                                        var adminUserId = context.webpages_UsersInRoles.Where(x => x.RoleId == 1).Select(x => x.UserId).ToList();
+                                        List<string> toMailId = context.Users.Where(x => adminUserId.Contains(x.UserId)).Select(x => x.Email).ToList();
+                                        string mailBody = string.Format("Dear,<br/><br/>Generate ASN request failed.<br/>Can you please check failed ASN Response message for Invoice: {0}.<br/><br/><b>Response:<b/> {1}<br/><br/>Thanks & Regards", invoiceNum, new JavaScriptSerializer().Serialize(response));
+                                        Utility.SendMail(fromMail, string.Join(",", toMailId), null, "ASN Responses", mailBody, string.Empty, null, true);
+                                    }
 
-                                        break;
-                                    // Any other status on the retry stores the base exception
-                                    // message as the error.
-                                    default:
-                                        err = webEx.GetBaseException().Message;
+                                    break;
+                                // Any other status on the retry stores the base exception
+                                // message as the error.
+                                default:
+                                    err = webEx.GetBaseException().Message;
 
-                                        using (var context = new EInvoice.Models.EInvoiceEntities())
+                                    using (var context = new EInvoice.Models.EInvoiceEntities())
+                                    {
+                                        context.ASNResponses.Add(new ASNResponse()
                                         {
-                                            context.ASNResponses.Add(new ASNResponse()
-                                            {
-                                                InvoiceNo = invoiceNum,
-                                                InvoiceDate = Convert.ToDateTime(invoiceDate),
-                                                CompCode = companyCode,
-                                                ERROR = err,
-                                                IsSuccess = false,
-                                                CreatedById = context.Users.First(x => x.UserCode == Utility.UserCode).UserId,
-                                                CreatedByDate = DateTime.Now,
-                                                Response = response != null ? new JavaScriptSerializer().Serialize(response) : string.Empty
-                                            });
-                                            context.SaveChanges();
+                                            InvoiceNo = invoiceNum,
+                                            InvoiceDate = Convert.ToDateTime(invoiceDate),
+                                            CompCode = companyCode,
+                                            ERROR = err,
+                                            IsSuccess = false,
+                                            CreatedById = context.Users.First(x => x.UserCode == Utility.UserCode).UserId,
+                                            CreatedByDate = DateTime.Now,
+                                            Response = response != null ? new JavaScriptSerializer().Serialize(response) : string.Empty
+                                        });
+                                        context.SaveChanges();
 
-                                            string fromMail = Utility.EmailId;
-                                            var adminUserId = context.webpages_UsersInRoles.Where(x => x.RoleId == 1).Select(x => x.UserId).ToList();
-                                            List<string> toMailId = context.Users.Where(x => adminUserId.Contains(x.UserId)).Select(x => x.Email).ToList();
-                                            string mailBody = string.Format("Dear,<br/><br/>Generate ASN request failed.<br/>Can you please check failed ASN Response message for Invoice: {0}.<br/><br/><b>Response:<b/> {1}<br/><br/>Thanks & Regards", invoiceNum, new JavaScriptSerializer().Serialize(response));
-                                            Utility.SendMail(fromMail, string.Join(",", toMailId), null, "ASN Responses", mailBody, string.Empty, null, true);
-                                        }
+                                        string fromMail = Utility.EmailId;
+                                        var adminUserId = context.webpages_UsersInRoles.Where(x => x.RoleId == 1).Select(x => x.UserId).ToList();
+                                        List<string> toMailId = context.Users.Where(x => adminUserId.Contains(x.UserId)).Select(x => x.Email).ToList();
+                                        string mailBody = string.Format("Dear,<br/><br/>Generate ASN request failed.<br/>Can you please check failed ASN Response message for Invoice: {0}.<br/><br/><b>Response:<b/> {1}<br/><br/>Thanks & Regards", invoiceNum, new JavaScriptSerializer().Serialize(response));
+                                        Utility.SendMail(fromMail, string.Join(",", toMailId), null, "ASN Responses", mailBody, string.Empty, null, true);
+                                    }
 
-                                        break;
-                                }
+                                    break;
                             }
-                            break;
-                        // A 400 on the first attempt has the same handling as a 400 on the retry.
-                        // The portal's messages are joined into err.
-                        case 400:
-                            //handle error
-                            var stream = httpResponse.GetResponseStream();
-                            var inputstr = new StreamReader(stream);
-                            string responseRead = inputstr.ReadToEnd();
-                            httpResponse.Close();
-                            var badRequest = new JavaScriptSerializer().Deserialize<List<BadRequestResponseVM>>(responseRead);
-                            err = string.Join(", ", badRequest.Select(x => x.Message));
+                        }
+                        break;
+                    // A 400 on the first attempt has the same handling as a 400 on the retry.
+                    // The portal's messages are joined into err.
+                    case 400:
+                        //handle error
+                        var stream = httpResponse.GetResponseStream();
+                        var inputstr = new StreamReader(stream);
+                        string responseRead = inputstr.ReadToEnd();
+                        httpResponse.Close();
+                        var badRequest = new JavaScriptSerializer().Deserialize<List<BadRequestResponseVM>>(responseRead);
+                        err = string.Join(", ", badRequest.Select(x => x.Message));
 
-                            using (var context = new EInvoice.Models.EInvoiceEntities())
+                        using (var context = new EInvoice.Models.EInvoiceEntities())
+                        {
+                            context.ASNResponses.Add(new ASNResponse()
                             {
-                                context.ASNResponses.Add(new ASNResponse()
-                                {
-                                    InvoiceNo = invoiceNum,
-                                    InvoiceDate = Convert.ToDateTime(invoiceDate),
-                                    CompCode = companyCode,
-                                    ERROR = err,
-                                    IsSuccess = false,
-                                    CreatedById = context.Users.First(x => x.UserCode == Utility.UserCode).UserId,
-                                    CreatedByDate = DateTime.Now,
-                                    Response = response != null ? new JavaScriptSerializer().Serialize(response) : string.Empty
-                                });
-                                context.SaveChanges();
+                                InvoiceNo = invoiceNum,
+                                InvoiceDate = Convert.ToDateTime(invoiceDate),
+                                CompCode = companyCode,
+                                ERROR = err,
+                                IsSuccess = false,
+                                CreatedById = context.Users.First(x => x.UserCode == Utility.UserCode).UserId,
+                                CreatedByDate = DateTime.Now,
+                                Response = response != null ? new JavaScriptSerializer().Serialize(response) : string.Empty
+                            });
+                            context.SaveChanges();
 
-                                string fromMail = Utility.EmailId;
-                                var adminUserId = context.webpages_UsersInRoles.Where(x => x.RoleId == 1).Select(x => x.UserId).ToList();
-                                List<string> toMailId = context.Users.Where(x => adminUserId.Contains(x.UserId)).Select(x => x.Email).ToList();
-                                string mailBody = string.Format("Dear,<br/><br/>Generate ASN request failed.<br/>Can you please check failed ASN Response message for Invoice: {0}.<br/><br/><b>Response:<b/> {1}<br/><br/>Thanks & Regards", invoiceNum, new JavaScriptSerializer().Serialize(response));
-                                Utility.SendMail(fromMail, string.Join(",", toMailId), null, "ASN Responses", mailBody, string.Empty, null, true);
-                            }
+                            string fromMail = Utility.EmailId;
+                            var adminUserId = context.webpages_UsersInRoles.Where(x => x.RoleId == 1).Select(x => x.UserId).ToList();
+                            List<string> toMailId = context.Users.Where(x => adminUserId.Contains(x.UserId)).Select(x => x.Email).ToList();
+                            string mailBody = string.Format("Dear,<br/><br/>Generate ASN request failed.<br/>Can you please check failed ASN Response message for Invoice: {0}.<br/><br/><b>Response:<b/> {1}<br/><br/>Thanks & Regards", invoiceNum, new JavaScriptSerializer().Serialize(response));
+                            Utility.SendMail(fromMail, string.Join(",", toMailId), null, "ASN Responses", mailBody, string.Empty, null, true);
+                        }
 
-                            break;
-                        // Other HTTP statuses on the first attempt, and failures without a
-                        // response, record only the base exception message.
-                        default:
-                            err = webException.GetBaseException().Message;
+                        break;
+                    // Other HTTP statuses on the first attempt, and failures without a
+                    // response, record only the base exception message.
+                    default:
+                        err = webException.GetBaseException().Message;
 
-                            using (var context = new EInvoice.Models.EInvoiceEntities())
+                        using (var context = new EInvoice.Models.EInvoiceEntities())
+                        {
+                            context.ASNResponses.Add(new ASNResponse()
                             {
-                                context.ASNResponses.Add(new ASNResponse()
-                                {
-                                    InvoiceNo = invoiceNum,
-                                    InvoiceDate = Convert.ToDateTime(invoiceDate),
-                                    CompCode = companyCode,
-                                    ERROR = err,
-                                    IsSuccess = false,
-                                    CreatedById = context.Users.First(x => x.UserCode == Utility.UserCode).UserId,
-                                    CreatedByDate = DateTime.Now,
-                                    Response = response != null ? new JavaScriptSerializer().Serialize(response) : string.Empty
-                                });
-                                context.SaveChanges();
+                                InvoiceNo = invoiceNum,
+                                InvoiceDate = Convert.ToDateTime(invoiceDate),
+                                CompCode = companyCode,
+                                ERROR = err,
+                                IsSuccess = false,
+                                CreatedById = context.Users.First(x => x.UserCode == Utility.UserCode).UserId,
+                                CreatedByDate = DateTime.Now,
+                                Response = response != null ? new JavaScriptSerializer().Serialize(response) : string.Empty
+                            });
+                            context.SaveChanges();
 
-                                string fromMail = Utility.EmailId;
-                                var adminUserId = context.webpages_UsersInRoles.Where(x => x.RoleId == 1).Select(x => x.UserId).ToList();
-                                List<string> toMailId = context.Users.Where(x => adminUserId.Contains(x.UserId)).Select(x => x.Email).ToList();
-                                string mailBody = string.Format("Dear,<br/><br/>Generate ASN request failed.<br/>Can you please check failed ASN Response message for Invoice: {0}.<br/><br/><b>Response:<b/> {1}<br/><br/>Thanks & Regards", invoiceNum, new JavaScriptSerializer().Serialize(response));
-                                Utility.SendMail(fromMail, string.Join(",", toMailId), null, "ASN Responses", mailBody, string.Empty, null, true);
-                            }
+                            string fromMail = Utility.EmailId;
+                            var adminUserId = context.webpages_UsersInRoles.Where(x => x.RoleId == 1).Select(x => x.UserId).ToList();
+                            List<string> toMailId = context.Users.Where(x => adminUserId.Contains(x.UserId)).Select(x => x.Email).ToList();
+                            string mailBody = string.Format("Dear,<br/><br/>Generate ASN request failed.<br/>Can you please check failed ASN Response message for Invoice: {0}.<br/><br/><b>Response:<b/> {1}<br/><br/>Thanks & Regards", invoiceNum, new JavaScriptSerializer().Serialize(response));
+                            Utility.SendMail(fromMail, string.Join(",", toMailId), null, "ASN Responses", mailBody, string.Empty, null, true);
+                        }
 
-                            break;
-                    }
+                        break;
                 }
             }
 
