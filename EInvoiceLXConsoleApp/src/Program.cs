@@ -6,7 +6,6 @@ using EInvoice.App_Code;
 using EInvoice.Models;
 using EInvoiceLXConsoleApp.ViewModel;
 using Newtonsoft.Json;
-using Models = EInvoice.Models;
 using System.Web.Script.Serialization;
 
 namespace EInvoiceLXConsoleApp
@@ -216,9 +215,9 @@ namespace EInvoiceLXConsoleApp
                 // This picks invoices that already have an IRN but no permit number, with
                 // IsEwayBillUpdated set and no error flag, so the permit can be requested
                 // separately from registration.
-                List<Models.tcisli951110> SIHList = dataContext.tcisli951110.Where(x => !string.IsNullOrEmpty(x.t_irnn) && string.IsNullOrEmpty(x.t_ewno) && x.IsEwayBillUpdated == true && x.t_eror == false).ToList();
+                List<tcisli951110> SIHList = dataContext.tcisli951110.Where(x => !string.IsNullOrEmpty(x.t_irnn) && string.IsNullOrEmpty(x.t_ewno) && x.IsEwayBillUpdated == true && x.t_eror == false).ToList();
 
-                foreach (Models.tcisli951110 item in SIHList)
+                foreach (tcisli951110 item in SIHList)
                 {
                     GenerateEWayBillResponse apiEwayResponse = new GenerateEWayBillResponse();
                     try
@@ -267,8 +266,8 @@ namespace EInvoiceLXConsoleApp
             {
                 // Only rows without an IRN and not flagged with an error are picked up, so setting
                 // t_eror keeps a failed invoice out of later runs until the flag is cleared.
-                List<Models.tcisli951110> SIHList = dataContext.tcisli951110.Where(x => string.IsNullOrEmpty(x.t_irnn) && x.t_eror != true).ToList();
-                foreach (Models.tcisli951110 dbSIH in SIHList)
+                List<tcisli951110> SIHList = dataContext.tcisli951110.Where(x => string.IsNullOrEmpty(x.t_irnn) && x.t_eror != true).ToList();
+                foreach (tcisli951110 dbSIH in SIHList)
                 {
                     // An exception for one invoice is logged and flags it, so the rest of the
                     // batch still runs and the invoice is reported as failed.
@@ -293,7 +292,7 @@ namespace EInvoiceLXConsoleApp
                 // All line rows are loaded into memory, and the header's lines are then matched
                 // in memory by trimmed document number and document date text.
                 List<tcisli952110> SIHNList = dataContext.tcisli952110.ToList();
-                Models.tcisli951110 dbSIH = dataContext.tcisli951110.First(x => x.t_dcno == invoiceNumber);
+                tcisli951110 dbSIH = dataContext.tcisli951110.First(x => x.t_dcno == invoiceNumber);
                 try
                 {
                     // The seller GSTIN is read from configuration, but the seller details come

@@ -87,7 +87,7 @@ namespace EInvoice.Models
         public virtual List<InvoiceSignedDocument> InvoiceSignedDocumentGet(int companyCode, string invoiceNum, DateTime invoiceDate) =>
             InvoiceSignedDocuments.Where(x => x.t_comp == companyCode && x.t_dcno == invoiceNum && x.t_dcdt == invoiceDate).OrderByDescending(x => x.Id).ToList();
 
-        List<InvoiceGet_Result> InvoiceGet(int moduleId, int companyCode, string t_spco, string searchText, DateTime? invoiceFromDate, DateTime? invoiceToDate, Func<tcisli951110, bool> list, string orderBy, string orderDirection, int pageNumber, int pageSize, ObjectParameter totalPageCount, ObjectParameter totalRecord, bool isPagingRequired)
+        List<InvoiceGet_Result> InvoiceGet(int moduleId, int companyCode, string t_spco, string searchText, DateTime? invoiceFromDate, DateTime? invoiceToDate, Func<tcisli951110, bool> filter, string orderBy, string orderDirection, int pageNumber, int pageSize, ObjectParameter totalPageCount, ObjectParameter totalRecord, bool isPagingRequired)
         {
             var invoices = moduleId != (int)ModuleEnum.Lx ? new List<tcisli951110>() : tcisli951110.Where(x =>
                 (companyCode == 0 || x.t_comp == companyCode) && (string.IsNullOrEmpty(t_spco) || x.t_spco == t_spco) &&
@@ -95,7 +95,7 @@ namespace EInvoice.Models
             var columns = typeof(InvoiceGet_Result).GetProperties().Where(x => x.Name != "t_eror")
                 .Select(x => new { Result = x, Header = typeof(tcisli951110).GetProperty(x.Name), Type = Nullable.GetUnderlyingType(x.PropertyType) ?? x.PropertyType })
                 .Where(x => x.Header != null).ToList();
-            var rows = invoices.Where(list).Where(x => Matches(searchText, x.t_dcno, x.t_byna, x.t_bgst, x.t_irnn, x.t_ewno)).Select(x =>
+            var rows = invoices.Where(filter).Where(x => Matches(searchText, x.t_dcno, x.t_byna, x.t_bgst, x.t_irnn, x.t_ewno)).Select(x =>
             {
                 var row = new InvoiceGet_Result { Other_Charge = (decimal?)x.t_ocdo, t_eror = x.t_eror == null ? (int?)null : x.t_eror == true ? 1 : 0 };
                 foreach (var column in columns)
