@@ -138,8 +138,6 @@ namespace EInvoiceLXConsoleApp
 
         public static string GetSetMingleAuthToken()
         {
-            string mingleAuthToken = string.Empty;
-
             using (EInvoiceEntities dataContext = new EInvoiceEntities())
             {
 
@@ -171,15 +169,13 @@ namespace EInvoiceLXConsoleApp
                 {
                     // generate token and save
                     apiResponse = Utility.GetMingleAuthToken();
+                    dataContext.Authentications.Add(new Authentication
                     {
-                        dataContext.Authentications.Add(new Authentication
-                        {
-                            AuthToken = apiResponse.access_token,
-                            TokenExpiry = DateTime.Now.AddSeconds(apiResponse.expires_in)
-                        });
-                        dataContext.SaveChanges();
-                        return apiResponse?.access_token;
-                    }
+                        AuthToken = apiResponse.access_token,
+                        TokenExpiry = DateTime.Now.AddSeconds(apiResponse.expires_in)
+                    });
+                    dataContext.SaveChanges();
+                    return apiResponse?.access_token;
                 }
             }
         }
